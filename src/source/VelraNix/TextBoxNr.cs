@@ -1,0 +1,130 @@
+using System;
+using System.ComponentModel;
+using System.Windows.Forms;
+
+namespace VelraNix {
+    public partial class TextBoxNr : UserControl {
+        public delegate void ValueChanged(object sender);
+        public event ValueChanged NewValueSet;
+        string old_value = "";
+        int maxvalue = 999999;
+        bool negative = false;
+        int minvalue = 0;
+
+		public delegate void textChanged(object sender);
+		public event TextBoxNr.textChanged textChange;
+
+        public TextBoxNr() {
+            InitializeComponent();
+        }
+
+        public override string Text {
+            get { return textBox1.Text; }
+            set { textBox1.Text = value; }
+        }
+
+        public bool negative_value {
+            get { return negative; }
+            set { negative = value; }
+        }
+
+        public bool Readonly {
+            get { return textBox1.ReadOnly; }
+            set { textBox1.ReadOnly = value; }
+        }
+
+        public int Max {
+            get { return maxvalue; }
+            set { maxvalue = value; }
+        }
+
+        public int Min {
+            get { return minvalue; }
+            set { minvalue = value; }
+        }
+
+        private void textBox1_Enter(object sender, EventArgs e) {
+            if (!Readonly) {
+                old_value = textBox1.Text;
+                textBox1.Text = "";
+            }
+        }
+
+        private void textBox1_Leave(object sender, EventArgs e) {
+            if (old_value != textBox1.Text) {
+                old_value = textBox1.Text;
+                if (NewValueSet != null) {
+                    NewValueSet(this);
+                }
+            }
+        }
+
+        private void textBox1_KeyPress(object sender, KeyPressEventArgs e) {
+            int startPos = textBox1.SelectionStart;
+
+            if (e.KeyChar >= '0' && e.KeyChar <= '9') {
+                if (textBox1.Text.Contains("-")) {
+                    int pos = textBox1.Text.IndexOf("-");
+                    if (startPos <= pos) {
+                        e.Handled = true;
+                        return;
+                    }
+                }
+                string tmp = textBox1.Text;
+                string New_st = "";
+                New_st = tmp.Substring(0, startPos);
+                New_st = New_st + e.KeyChar;
+                New_st = New_st + tmp.Substring(startPos);
+                if (!Check_Min_Max_OK(New_st)) {
+                    e.Handled = true;
+                    return;
+                }
+            } else if (e.KeyChar == '-' && startPos == 0 && negative) {
+                string tmp = textBox1.Text;
+                string New_st = "";
+                New_st = tmp.Substring(0, startPos);
+                New_st = New_st + e.KeyChar;
+                New_st = New_st + tmp.Substring(startPos);
+                if (!Check_Min_Max_OK(New_st)) {
+                    e.Handled = true;
+                    return;
+                }
+            } else if (e.KeyChar == (char)(Keys)27) {
+                if (!textBox1.ReadOnly) {
+                    textBox1.Text = old_value;
+                }
+                e.Handled = true;
+            } else if (e.KeyChar == (char)Keys.Back) {
+                // Do nothing
+            } else if (e.KeyChar == '\r') {
+                textBox1_Leave(this, null);
+                e.Handled = true;
+            } else e.Handled = true;
+        }
+
+        private bool Check_Min_Max_OK(string st) {
+            if (st == "-")
+                return true;
+            int v = 0;
+            try {
+                v = Convert.ToInt32(st);
+            } catch (Exception) {
+                return false;
+            }
+
+            if (v > Max) {
+                return false;
+            }
+            if (v < Min) {
+                return false;
+            }
+            return true;
+        }
+
+        private void textBox1_TextChanged(object sender, EventArgs e) {
+            if (textChange != null) {
+                textChange(this);
+            }
+        }
+    }
+}
