@@ -35,7 +35,7 @@ namespace Fcalc {
             state = 0;
 
             ApplicationPath = Application.StartupPath;
-            if (!ApplicationPath.EndsWith("\\")) ApplicationPath += "\\";
+            if (!ApplicationPath.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString())) ApplicationPath += System.IO.Path.DirectorySeparatorChar;
 
             debug = new DEBUG.Debug_to_file(this, ApplicationPath + "debug.txt", 1, true, true);
             debug.remove_old_debug_files(2);
@@ -468,7 +468,7 @@ namespace Fcalc {
                 if (ver != Application.ProductVersion) {
 
                     string ap = Application.StartupPath;
-                    if (!ap.EndsWith("\\")) ap += "\\";
+                    if (!ap.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString())) ap += System.IO.Path.DirectorySeparatorChar;
 
                     string repl_app = ap + "Fcalc_repl.exe";
                     string org_app = ap + Application.ProductName + ".exe";

@@ -146,6 +146,11 @@ namespace Fcalc {
                 Console.WriteLine("A Cryptographic error occurred: {0}", e.Message);
                 return null;
             }
+            catch(ArgumentException e){
+                // Mono's answer to data of a wrong length
+                Console.WriteLine("A Cryptographic error occurred: {0}", e.Message);
+                return null;
+            }
             catch(UnauthorizedAccessException e) {
                 Console.WriteLine("A file error occurred: {0}", e.Message);
                 return null;
