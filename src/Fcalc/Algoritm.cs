@@ -131,7 +131,7 @@ namespace Fcalc
                         {
                             if (TempP.Type == 1 || TempP.Type == 3 || TempP.Type == 5)
                             {
-                                TempP = this.BreakRounding(TempP, B, true, false);
+                                TempP = this.BreakRounding(TempP, B, false, true);
                                 bo = true;
                             }
                         }
@@ -452,7 +452,7 @@ namespace Fcalc
                     {
                         int OrigoMin = Oth.PunchesInStartpoint;
                         int Period = Oth.PunchesInPeriod;
-                        int StopMin = Oth.PunchesInStartpoint;
+                        int StopMin = Oth.PunchesInBreakpoint;
                         int Low = OrigoMin;
                         int High = OrigoMin + Period;
                         if (m < Low)
