@@ -207,7 +207,7 @@ namespace Fcalc.Tests {
 
             Algoritm.SystemTimes s = Count(List(P(1, 460), P(2, 990)), Schedule(d, a, e));
             Assert.Equal("460-480 960-990", Bands(s.S11));
-            Assert.Equal(0, s.S12.Count);
+            Assert.Empty(s.S12);
             Assert.Equal(50, s.S13);
             Assert.Equal(480, Sum(s.S01));
 
