@@ -250,6 +250,7 @@ namespace Fcalc {
                 sql.data_command_execute();
             } catch (Exception) {
             }
+            notifyIcon1.Visible = false; // Mono hangs at exit on a tray icon left to the finalizer
             debug.Exit();
         }
 
