@@ -744,7 +744,7 @@ namespace Fcalc {
 
                     O = Instr["SOURCE1OP"].ToString();
                     int Oper1 = 1;
-                    Int32.TryParse(Instr["SOURCE1OPERAND"].ToString(), out Oper1);
+                    if (!Int32.TryParse(Instr["SOURCE1OPERAND"].ToString(), out Oper1)) Oper1 = 1;
 
                     Rows = Ack.Select("ROWNR = " + V);
                     if (Rows.Length > 0) {
@@ -816,7 +816,7 @@ namespace Fcalc {
                     T_V = Instr["SOURCE2ACK"].ToString();
                     T_DEST = Instr["SOURCE2OP"].ToString();
                     int Oper2 = 1;
-                    Int32.TryParse(Instr["SOURCE2OPERAND"].ToString(), out Oper2);
+                    if (!Int32.TryParse(Instr["SOURCE2OPERAND"].ToString(), out Oper2)) Oper2 = 1;
 
                     Rows = Ack.Select("ROWNR = " + T_V);
                     if (Rows.Length > 0) {
@@ -929,7 +929,7 @@ namespace Fcalc {
                         foreach (DataRow row in Rows1)
                         {
                             float Res1 = 1;
-                            float.TryParse(row["MULTIPEL"].ToString(), out Res1);
+                            if (!float.TryParse(row["MULTIPEL"].ToString(), out Res1)) Res1 = 1;
                             a.amount = cnt * Res1;
                             a.Id = row["ID"].ToString();
                             T.ACKTCLS.Add(a);
@@ -1162,7 +1162,7 @@ namespace Fcalc {
                         foreach (DataRow row in Rows1)
                         {
                             float Res1 = 1;
-                            float.TryParse(row["MULTIPEL"].ToString(), out Res1);
+                            if (!float.TryParse(row["MULTIPEL"].ToString(), out Res1)) Res1 = 1;
                             a.amount = cnt * Res1;
                             a.Id = row["ID"].ToString();
                             T.ACKTCLS.Add(a);

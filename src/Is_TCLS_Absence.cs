@@ -70,7 +70,7 @@ namespace Fcalc
                 time.start = d1.In;
                 Fcalc.Algoritm.ExitWindow d2 = (Fcalc.Algoritm.ExitWindow)Schedule[2];
                 time.stop = time.start + Total;
-                for (int i = 0; i < 2; i++)
+                for (int i = 0; i < 3; i++)
                 {
                     Fcalc.Algoritm.Break d3 = (Fcalc.Algoritm.Break)Schedule[i + 3];
                     if (d3.Active && d3.Breakmaystart >= time.start && d3.Breakmayend <= time.stop)
@@ -150,7 +150,7 @@ namespace Fcalc
                         if (d2.RoundedTime > d4.In)
                         {
                             d1.start = d4.In;
-                            d1.stop = d2.Time;
+                            d1.stop = d2.RoundedTime;
                             d1.Code = "T" + d2.Tcls;
                             d1.Abs = true;
                             s1.Add(d1);
@@ -199,7 +199,7 @@ namespace Fcalc
                         else
                         {
                             Fcalc.Algoritm.ExitWindow d5 = (Fcalc.Algoritm.ExitWindow)Schedule[2];
-                            if (d1.start < d5.Out)
+                            if (d1.stop < d5.Out)
                             {
                                 d1 = new Fcalc.Algoritm.Times();
                                 d1.start = d3.RoundedTime;
@@ -627,17 +627,18 @@ namespace Fcalc
                     s.ACKTCLS.Add(a);
                 }
             }
-            for (int i = s.ACK.Count - 1; i >= 0; i += -1)
+            for (int i = s.ACKTCLS.Count - 1; i >= 0; i += -1)
             {
-                Fcalc.Algoritm.Ack a = (Fcalc.Algoritm.Ack)s.ACK[i];
+                Fcalc.Algoritm.Ack a = (Fcalc.Algoritm.Ack)s.ACKTCLS[i];
                 for (int j = i - 1; j >= 0; j += -1)
                 {
-                    Fcalc.Algoritm.Ack a1 = (Fcalc.Algoritm.Ack)s.ACK[j];
+                    Fcalc.Algoritm.Ack a1 = (Fcalc.Algoritm.Ack)s.ACKTCLS[j];
                     if (a.Id == a1.Id)
                     {
                         a1.amount = a1.amount + a.amount;
-                        s.ACK.RemoveAt(i);
-                        s.ACK[j] = a1;
+                        s.ACKTCLS.RemoveAt(i);
+                        s.ACKTCLS[j] = a1;
+                        break;
                     }
                 }
             }

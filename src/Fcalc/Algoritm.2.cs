@@ -133,6 +133,11 @@ namespace Fcalc
                     //If we have som required lenght on the break
                     actualbreaklength = useabreaklength - actualbreaklength;
                 }
+                else
+                {
+                    //The punched break covers the break length: nothing more to deduct
+                    actualbreaklength = 0;
+                }
             }
             var timesTable = new DataTable();
             timesTable.Columns.Add("From", typeof (int));
@@ -177,10 +182,18 @@ namespace Fcalc
                         int tl = breakstop - breakstart;
                         if (actualbreaklength > tl)
                         {
+                            //Only the break window is deducted, the band goes on after it
+                            dr1 = timesTable.NewRow();
+                            dr1["FROM"] = breakstop;
+                            dr1["TO"] = Timeband.stop;
+                            dr1["TYPE"] = row["TYPE"];
+                            dr1["NR"] = row["NR"];
+                            dr1["ABS"] = row["ABS"];
+                            timesTable.Rows.Add(dr1);
                             Times t1 = new Times
                                 {
-                                    start = Timeband.start,
-                                    stop = Timeband.stop,
+                                    start = breakstart,
+                                    stop = breakstop,
                                     Code = Timeband.Code,
                                     Abs = Timeband.Abs
                                 };
@@ -189,7 +202,7 @@ namespace Fcalc
                                 br.Programdeductedbreak.Add(t1);
                             }
                             actualbreaklength = actualbreaklength - tl;
-                            Timeband.start = Timeband.stop;
+                            Timeband.stop = breakstart;
                         }
                         else
                         {
@@ -361,10 +374,18 @@ namespace Fcalc
                         int tl = breakstop - breakstart;
                         if (actualbreaklength > tl)
                         {
+                            //Only the break window is deducted, the band goes on after it
+                            dr1 = timesTable.NewRow();
+                            dr1["FROM"] = breakstop;
+                            dr1["TO"] = Timeband.stop;
+                            dr1["TYPE"] = row["TYPE"];
+                            dr1["NR"] = row["NR"];
+                            dr1["ABS"] = row["ABS"];
+                            timesTable.Rows.Add(dr1);
                             var t1 = new Times
                                 {
-                                    start = Timeband.start,
-                                    stop = Timeband.stop,
+                                    start = breakstart,
+                                    stop = breakstop,
                                     Abs = Timeband.Abs,
                                     Code = Timeband.Code
                                 };
@@ -373,7 +394,7 @@ namespace Fcalc
                                 br.Programdeductedbreak.Add(t1);
                             }
                             actualbreaklength = actualbreaklength - tl;
-                            Timeband.start = Timeband.stop;
+                            Timeband.stop = breakstart;
                         }
                         else
                         {
@@ -545,10 +566,18 @@ namespace Fcalc
                         int tl = breakstop - breakstart;
                         if (actualbreaklength > tl)
                         {
+                            //Only the break window is deducted, the band goes on after it
+                            dr1 = timesTable.NewRow();
+                            dr1["FROM"] = breakstop;
+                            dr1["TO"] = Timeband.stop;
+                            dr1["TYPE"] = row["TYPE"];
+                            dr1["NR"] = row["NR"];
+                            dr1["ABS"] = row["ABS"];
+                            timesTable.Rows.Add(dr1);
                             var t1 = new Times
                                 {
-                                    start = Timeband.start,
-                                    stop = Timeband.stop,
+                                    start = breakstart,
+                                    stop = breakstop,
                                     Abs = Timeband.Abs,
                                     Code = Timeband.Code
                                 };
@@ -557,7 +586,7 @@ namespace Fcalc
                                 br.Programdeductedbreak.Add(t1);
                             }
                             actualbreaklength = actualbreaklength - tl;
-                            Timeband.start = Timeband.stop;
+                            Timeband.stop = breakstart;
                         }
                         else
                         {
@@ -1055,7 +1084,7 @@ namespace Fcalc
                         if (CurCount > 0)
                         {
                             //We have a time to flex
-                            for (int i = br.Punchedbreak.Count - 1; i >= 0; i--)
+                            for (int i = br.Punchedbreak.Count - 1; i >= 0 && CurCount > 0; i--)
                             {
                                 //We start with the last punched break
                                 var t = (Times) br.Punchedbreak[i];
@@ -1145,7 +1174,7 @@ namespace Fcalc
                         var t1 = new Times
                             {
                                 start = t.start,
-                                stop = t.start + actualbreaklength,
+                                stop = t.stop,
                                 Code = "S0",
                                 Abs = t.Abs
                             };
@@ -1162,11 +1191,12 @@ namespace Fcalc
                                 Code = t.Code
                             };
                         br.Breakpaid.Add(t1);
+                        t1.Code = "S0";
+                        TimeBand.Add(t1);
+                        t1.Code = t.Code;
                         t1.start = t1.stop;
                         t1.stop = t.stop;
                         br.Breakdeducted[x] = t1;
-                        t1.Code = "S0";
-                        TimeBand.Add(t1);
                         actualbreaklength = 0;
                     }
                 }

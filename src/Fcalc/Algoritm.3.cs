@@ -500,6 +500,7 @@ namespace Fcalc{
                         T.start = Startpoint;
                         T.stop = Startpoint + toget;
                         T.Code = "M1";
+                        T.Abs = true;
                         NewM1.Add(T);
                     }
 

@@ -269,7 +269,7 @@ namespace Fcalc
             {
                 P.Exc |= LateExit;
             }
-            if (Ex.Endpay_Active && T < Ex.Endpay)
+            if (Ex.Endpay_Active && T > Ex.Endpay)
             {
                 T = Ex.Endpay;
             }
@@ -283,7 +283,7 @@ namespace Fcalc
             }
 
 
-            if (Ex.Removeearlyexit_Active && (P.Exc & LateExit) == LateExit)
+            if (Ex.Removeearlyexit_Active && (P.Exc & EarlyExit) == EarlyExit)
             {
                 T = T - Ex.Removeearlyexit;
             }

@@ -72,7 +72,7 @@ namespace Fcalc {
         // The wait that keeps the time spent calculating near the load setting (Max Average CPU Load [%])
         private int Interval(long busy) {
             int load = 50;
-            int.TryParse(parent.load, out load);
+            if (!int.TryParse(parent.load, out load)) load = 50;
             if (load < 1) load = 1;
             if (load > 100) load = 100;
             long wait = busy * (100 - load) / load;

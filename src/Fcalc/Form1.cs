@@ -291,10 +291,11 @@ namespace Fcalc {
             load = txtBoxBal.Text;
 
             Crypt crypt = new Crypt();
-            crypt.Save_Setting(CryptFile, Hostname, Portnr, SqlPath, SqlUser, SqlPass, Id, load, lang);
+            bool saved = crypt.Save_Setting(CryptFile, Hostname, Portnr, SqlPath, SqlUser, SqlPass, Id, load, lang);
+            if (!saved) debug.Add_text("ERROR: Settings not saved to " + CryptFile);
 
-            btnSAve.Enabled = false;
-            btnReload.Enabled = false;
+            btnSAve.Enabled = !saved;
+            btnReload.Enabled = !saved;
             int p = 3050;
             int.TryParse(Portnr, out p);
             sql = new FireBirdSql(this, Hostname, SqlPath, SqlUser, SqlPass, p, false);

@@ -76,9 +76,6 @@ namespace Fcalc
         private FbDataAdapter da;
         private DataTable dt;
 
-        public new bool Database_OK;
-        public new string message = "";
-
         public FireBirdSql(Form1 p)
         {
             parent = p;
@@ -182,31 +179,35 @@ namespace Fcalc
                     dr = cmd.ExecuteReader(CommandBehavior.SequentialAccess);
                     FileStream fs=new FileStream(Filename,FileMode.Create, FileAccess.Write);
                     BinaryWriter bw = new BinaryWriter(fs);
-
-                    while (dr.Read())
+                    try
                     {
-                        //get new photo
-                        retval = dr.GetBytes(0, startIndex, outbyte, 0, bufferSize);
-
-                        //Keep reading from BLOB untill -1
-                        while (retval == bufferSize)
+                        while (dr.Read())
                         {
-                            //Save file to disk
-                            bw.Write(outbyte);
-                            bw.Flush();
-
-                            // Repeat untill no more bytes can be retrived
-                            startIndex += bufferSize;
+                            //get new photo
                             retval = dr.GetBytes(0, startIndex, outbyte, 0, bufferSize);
+
+                            //Keep reading from BLOB untill -1
+                            while (retval == bufferSize)
+                            {
+                                //Save file to disk
+                                bw.Write(outbyte);
+                                bw.Flush();
+
+                                // Repeat untill no more bytes can be retrived
+                                startIndex += bufferSize;
+                                retval = dr.GetBytes(0, startIndex, outbyte, 0, bufferSize);
+                            }
+
+                            startIndex = startIndex + retval;
+                            bw.Write(outbyte, 0, (int)retval);
+                            bw.Flush();
                         }
-
-                        startIndex = startIndex + retval;
-                        bw.Write(outbyte, 0, (int)retval);
-                        bw.Flush();
                     }
-
-                    bw.Close();
-                    fs.Close(); fs.Dispose();
+                    finally
+                    {
+                        bw.Close();
+                        fs.Close(); fs.Dispose();
+                    }
 
                     dr.Close();
                     conn.Close();
@@ -272,6 +273,8 @@ namespace Fcalc
             }
             catch (Exception ex) 
             {
+                Database_OK = false;
+                message = ex.Message;
                 parent.debug.Add_text("ERROR: FireBirdSql: Get_Data: " + ex.Message);
                 parent.debug.Add_text("ERROR: FireBirdSql: Get_Data Command: " + command);
             }
@@ -307,7 +310,7 @@ namespace Fcalc
         public override void data_command_initial(string command)
         {
             cmd = new FbCommand(command);
-            cmd.CommandType = CommandType.TableDirect;
+            cmd.CommandType = CommandType.Text;
         }
 
         public override void data_command_parameter(string field, object val)
@@ -392,7 +395,7 @@ namespace Fcalc
             {
                 Database_OK = false;
                 message = ex.Message;
-                parent.debug.Add_text("ERROR: SQL: " + cmd.CommandText + ex.Message);
+                parent.debug.Add_text("ERROR: SQL: " + da.SelectCommand.CommandText + ex.Message);
                 return new DataTable(); ;
             }
         }

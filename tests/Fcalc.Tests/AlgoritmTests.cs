@@ -159,6 +159,23 @@ namespace Fcalc.Tests {
             Assert.Equal(8, ((Calculate.Punch)late[0]).Exc);
             ArrayList tooEarly = List(P(1, 440), P(2, 960));
             Assert.Equal(4, Count(tooEarly, Schedule(Day(), a, Out(960))).Exception & 0x0C);
+
+            // end of pay caps a late exit only; an early exit loses the minutes to remove, a late one keeps its time
+            e = Out(960);
+            e.Endpay_Active = true;
+            e.Endpay = 970;
+            e.Earlyout_Active = true;
+            e.Earlyout = 950;
+            e.Lateout_Active = true;
+            e.Lateout = 965;
+            e.Removeearlyexit_Active = true;
+            e.Removeearlyexit = 10;
+            ArrayList exits = List(P(1, 480), P(2, 940));
+            Count(exits, Schedule(Day(), In(480), e));
+            ArrayList lateExit = List(P(1, 480), P(2, 990));
+            Count(lateExit, Schedule(Day(), In(480), e));
+            Assert.Equal(930, ((Calculate.Punch)exits[1]).RoundedTime);
+            Assert.Equal(970, ((Calculate.Punch)lateExit[1]).RoundedTime);
         }
 
         [Fact]
@@ -187,6 +204,11 @@ namespace Fcalc.Tests {
             b.paidbreak = true;
             s = Count(List(P(1, 480), P(2, 720), P(1, 750), P(2, 960)), Schedule(Day(), In(480), Out(960), b));
             Assert.Equal(480, Sum(s.S01));
+
+            // a paid break taken out of an absence (7) that covers the window's start: its end is paid as worked
+            s = Count(List(P(1, 480), P(4, 700, 7), P(1, 760), P(2, 960)), Schedule(Day(), In(480), Out(960), b));
+            Assert.Equal("700-730", Bands(s.S02, "T7"));
+            Assert.Equal(450, Sum(s.S01));
         }
 
         [Fact]
@@ -234,6 +256,10 @@ namespace Fcalc.Tests {
             s = Count(List(P(3, 540, 7), P(2, 960)), Schedule(Day(), In(480), Out(960)));
             Assert.Equal("480-540", Bands(s.S02, "T7"));
             Assert.Equal("540-960", Bands(s.S01));
+
+            // start of day, then out on absence after the exit window's end: no absence after the day
+            s = Count(List(P(3, 540, 7), P(4, 1000, 7)), Schedule(Day(), In(480), Out(960)));
+            Assert.Equal("480-540", Bands(s.S02, "T7"));
 
             // no punches: yesterday's absence runs on over the day and its break
             Calculate.contAbs abs = new Calculate.contAbs();
@@ -355,8 +381,8 @@ namespace Fcalc.Tests {
             Assert.Equal(60f, Paid(new Dictionary<string, object> { { "SOURCE1SYSTEM", 1 }, { "SOURCE1OPERAND", 1 }, { "DESTFROMCLK", 540 } }));
         }
 
-        string Set(int arit, int s14 = 0) {
-            DataRow instr = Instruction(new Dictionary<string, object> { { "ARIT", arit }, { "DESTINATIONTCLS", 9 }, { "SOURCE1TCLS", 7 }, { "SOURCE2TCLS", 8 } });
+        string Set(int arit, int s14 = 0, int source1 = 7, int source2 = 8) {
+            DataRow instr = Instruction(new Dictionary<string, object> { { "ARIT", arit }, { "DESTINATIONTCLS", 9 }, { "SOURCE1TCLS", source1 }, { "SOURCE2TCLS", source2 } });
             Algoritm.SystemTimes T = Times(0, T2("T7", 480, 600), T2("T8", 540, 720));
             T.S14 = s14;
             T = algoritm.HandleInstruction(T, instr, Always(), Always(), Ack(), Tcls());
@@ -374,6 +400,7 @@ namespace Fcalc.Tests {
             Assert.Equal("480-540 600-720", Set(7));
             Assert.Equal("0-480 540-600 720-1440", Set(8));
             Assert.Equal("480-540", Set(11));
+            Assert.Equal("600-720", Set(11, 0, 8, 7));
             // balance: S14 (30) minutes of T7 from its start or its end go to T9
             Assert.Equal("480-510 T7 510-600", Set(9, 30));
             Assert.Equal("570-600 T7 480-570", Set(10, 30));

@@ -73,6 +73,20 @@ namespace Fcalc.Tests {
                 box.Text = "42";
                 Assert.True(Press(box, '\r'));
                 Assert.Same(box, set);
+
+                // left without typing, or below Min: the old number stays; a first digit below Min may grow into it
+                set = null;
+                box.Min = 10;
+                Db.Call(box, "textBox1_Enter", box.textBox1, EventArgs.Empty);
+                Db.Call(box, "textBox1_Leave", box.textBox1, EventArgs.Empty);
+                Assert.Equal("42", box.Text);
+                Assert.Null(set);
+                Db.Call(box, "textBox1_Enter", box.textBox1, EventArgs.Empty);
+                Assert.False(Press(box, '2'));
+                box.Text = "2";
+                Assert.True(Press(box, '\r'));
+                Assert.Equal("42", box.Text);
+                Assert.Null(set);
             }
         }
     }

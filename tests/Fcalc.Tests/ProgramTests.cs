@@ -77,6 +77,11 @@ namespace Fcalc.Tests {
                 Assert.True(crypt.load_setting(Db.Setting(dir), ref host, ref port, ref path, ref user, ref pass, ref id, ref load, ref lang));
                 Assert.Equal(new[] { "db.example", "3051", "ALIAS", "USER", "7", "30", "2" }, new[] { host, port, path, user, id, load, lang });
 
+                // a password may hold '=' and ';'
+                crypt.Save_Setting(Db.Setting(dir), "db.example", "3051", "ALIAS", "USER", "a=b;c", "7", "30", "2");
+                Assert.True(crypt.load_setting(Db.Setting(dir), ref host, ref port, ref path, ref user, ref pass, ref id, ref load, ref lang));
+                Assert.Equal(new[] { "ALIAS", "a=b;c", "7" }, new[] { path, pass, id });
+
                 File.WriteAllText(Db.Setting(dir), "SQLServer=plain;broken");
                 string host2 = "default";
                 Assert.False(crypt.load_setting(Db.Setting(dir), ref host2, ref port, ref path, ref user, ref pass, ref id, ref load, ref lang));
@@ -92,6 +97,11 @@ namespace Fcalc.Tests {
                 Db.OpenSettings(f);
                 Action test = delegate { Db.Call(f, "btn_Test_Click", null, EventArgs.Empty); };
                 Assert.Equal("Database Connection OK", Db.MessageBox(test, DialogResult.OK));
+
+                // a failed statement shows on the connection the program holds
+                Assert.False(f.sql.command("SELECT NOTHING FROM NOWHERE"));
+                Assert.False(f.sql.Database_OK);
+                Assert.NotEqual("", f.sql.message);
 
                 Db.Get<TextBox>(f, "txtId").Text = "99";
                 Assert.Equal("Database Conn. Ok, Id wrong", Db.MessageBox(test, DialogResult.OK));

@@ -1102,7 +1102,7 @@ namespace Fcalc
 						{
 							R1["ONR"]=2;
 						}
-						if(TB.Code.StartsWith("S") && TB.Abs == true)
+						if(TB.Code.StartsWith("T") && TB.Abs == true)
 						{
 							R1["ONR"]=3;
 						}

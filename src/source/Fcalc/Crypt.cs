@@ -2,10 +2,11 @@ using System;
 using System.IO;
 using System.Security.Cryptography;
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace Fcalc {
     class Crypt {
-        public void Save_Setting(string Filename, string Hostname, string PortNr, string SQLPath, string SQLUser, string SQLPass, string Id, string load, string lang) {
+        public bool Save_Setting(string Filename, string Hostname, string PortNr, string SQLPath, string SQLUser, string SQLPass, string Id, string load, string lang) {
             StringBuilder sb = new StringBuilder();
             sb.Append("SQLServer=" + Hostname + ";");
             sb.Append("SQLPort=" + PortNr + ";");
@@ -17,15 +18,16 @@ namespace Fcalc {
             sb.Append("LANG=" + lang + ";");
             
             byte[] Deskey = new byte[]{0x11,0x22,0x33,0x44,0x55,0x66,0x77,0x88};
-            byte[] IV = new byte[]{0x01,0x02,0x03,0x04,0x05,0x06,0x07,0x08,0x09,0x0A};
+            byte[] IV = new byte[]{0x01,0x02,0x03,0x04,0x05,0x06,0x07,0x08};
 
-            EncryptTextToFile(sb.ToString(),Filename, Deskey, IV);
+            return EncryptTextToFile(sb.ToString(),Filename, Deskey, IV);
         }
 
-        public static void EncryptTextToFile(String Data, String FileName, byte[] Key, byte[] IV) {
+        public static bool EncryptTextToFile(String Data, String FileName, byte[] Key, byte[] IV) {
+            FileStream fStream = null;
             try {
                 // Create or open the specified file.
-                FileStream fStream = File.Open(FileName, FileMode.Create);
+                fStream = File.Open(FileName, FileMode.Create);
 
                 // Create a new DES crypto object.
                 DES des = DES.Create();
@@ -48,12 +50,18 @@ namespace Fcalc {
                 sWriter.Close();
                 cStream.Close();
                 fStream.Close();
+                return true;
             }
             catch(CryptographicException e) {
                 Console.WriteLine("A Cryptographic error occurred: {0}", e.Message);
+                return false;
             }
             catch(UnauthorizedAccessException e) {
                 Console.WriteLine("A file error occurred: {0}", e.Message);
+                return false;
+            }
+            finally {
+                if (fStream != null) fStream.Close();
             }
         }
 
@@ -61,15 +69,18 @@ namespace Fcalc {
             int st = 0;
             if (File.Exists(Filename)) {
                 byte[] Deskey = new byte[]{0x11,0x22,0x33,0x44,0x55,0x66,0x77,0x88};
-                byte[] IV = new byte[]{0x01,0x02,0x03,0x04,0x05,0x06,0x07,0x08,0x09,0x0A};
+                byte[] IV = new byte[]{0x01,0x02,0x03,0x04,0x05,0x06,0x07,0x08};
 
                 string param = DecryptTextFromFile(Filename,Deskey,IV);
                 string[] array = new string[0];
                 if (param != null) {
-                    char[] del = new char[2];
-                    del[0] = '=';
-                    del[1] = ';';
-                    array = param.Split(del);
+                    // Each value runs to the ';' before the next key, so a value may hold '=' and ';'
+                    MatchCollection pairs = Regex.Matches(param, "(\\w+)=(.*?);(?=(SQLServer|SQLPort|SQLPath|SQLUser|SQLPassword|SQLId|CPULOAD|LANG)=|$)");
+                    array = new string[pairs.Count * 2];
+                    for (int i = 0; i < pairs.Count; i++) {
+                        array[2 * i] = pairs[i].Groups[1].Value;
+                        array[2 * i + 1] = pairs[i].Groups[2].Value;
+                    }
                 }
                 for (int i=0; i<array.Length-1;i+=2) {
                     string st2 = array[i];
@@ -116,9 +127,10 @@ namespace Fcalc {
         }
 
         public static string DecryptTextFromFile(string FileName, byte[]Key, byte[]IV) {
+            FileStream fStream = null;
             try {
                 // Create or open the specified file.
-                FileStream fStream = File.Open(FileName, FileMode.OpenOrCreate);
+                fStream = File.Open(FileName, FileMode.OpenOrCreate);
 
                 // Create a new DES crypto object.
                 DES des = DES.Create();
@@ -154,6 +166,9 @@ namespace Fcalc {
             catch(UnauthorizedAccessException e) {
                 Console.WriteLine("A file error occurred: {0}", e.Message);
                 return null;
+            }
+            finally {
+                if (fStream != null) fStream.Close();
             }
         }
     }

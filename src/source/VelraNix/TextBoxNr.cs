@@ -51,6 +51,10 @@ namespace VelraNix {
         }
 
         private void textBox1_Leave(object sender, EventArgs e) {
+            if (!Readonly && !Check_Min_Max_OK(textBox1.Text)) {
+                // Left empty, or outside Min..Max: the old number stays
+                textBox1.Text = old_value;
+            }
             if (old_value != textBox1.Text) {
                 old_value = textBox1.Text;
                 if (NewValueSet != null) {
@@ -74,8 +78,8 @@ namespace VelraNix {
                 string New_st = "";
                 New_st = tmp.Substring(0, startPos);
                 New_st = New_st + e.KeyChar;
-                New_st = New_st + tmp.Substring(startPos);
-                if (!Check_Min_Max_OK(New_st)) {
+                New_st = New_st + tmp.Substring(startPos + textBox1.SelectionLength);
+                if (!Check_Min_Max_OK(New_st, true)) {
                     e.Handled = true;
                     return;
                 }
@@ -84,8 +88,8 @@ namespace VelraNix {
                 string New_st = "";
                 New_st = tmp.Substring(0, startPos);
                 New_st = New_st + e.KeyChar;
-                New_st = New_st + tmp.Substring(startPos);
-                if (!Check_Min_Max_OK(New_st)) {
+                New_st = New_st + tmp.Substring(startPos + textBox1.SelectionLength);
+                if (!Check_Min_Max_OK(New_st, true)) {
                     e.Handled = true;
                     return;
                 }
@@ -102,9 +106,10 @@ namespace VelraNix {
             } else e.Handled = true;
         }
 
-        private bool Check_Min_Max_OK(string st) {
+        // A partial value (typing) may still grow into Min..Max: away from zero only
+        private bool Check_Min_Max_OK(string st, bool partial = false) {
             if (st == "-")
-                return true;
+                return partial;
             int v = 0;
             try {
                 v = Convert.ToInt32(st);
@@ -112,10 +117,10 @@ namespace VelraNix {
                 return false;
             }
 
-            if (v > Max) {
+            if (v > Max && !(partial && v < 0)) {
                 return false;
             }
-            if (v < Min) {
+            if (v < Min && !(partial && v >= 0)) {
                 return false;
             }
             return true;

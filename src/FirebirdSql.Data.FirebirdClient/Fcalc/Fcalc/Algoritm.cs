@@ -586,7 +586,7 @@ namespace Fcalc
                             }
                             if (t1.start < t2.stop & t1.stop > t2.stop)
                             {
-                                t1.stop = t2.stop;
+                                t1.start = t2.stop;
                             }
                         }
                     }

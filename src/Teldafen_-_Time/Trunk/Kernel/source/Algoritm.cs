@@ -838,7 +838,7 @@ namespace Fcalc
 						{
 							rw["ONR"]=2;
 						}
-						if (tms.Code.StartsWith("S") && tms.Abs)
+						if (tms.Code.StartsWith("T") && tms.Abs)
 						{
 							rw["ONR"]=3;
 						}
