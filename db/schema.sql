@@ -1,5 +1,5 @@
 /* Fcalc's database (Firebird 3): the tables, columns and procedures that the statements in
-   src/source/Fcalc/Util/SQL_strings.cs use, with the rows the program needs to start.
+   src/Fcalc/SQL_strings.cs use, with the rows the program needs to start.
    Flags are SMALLINT, 1 = on; times of day are minutes after midnight; 9999 = no source. */
 
 CREATE DOMAIN FLAG AS SMALLINT DEFAULT 0;
