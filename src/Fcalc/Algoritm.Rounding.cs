@@ -184,11 +184,11 @@ namespace Fcalc
             int T = P.Time;
             if (Arr.Earlyin_Active && T < Arr.Earlyin)
             {
-                P.Exc |= 4;
+                P.Exc |= EarlyEntrance;
             }
             if (Arr.Latein_Active && T > Arr.Latein)
             {
-                P.Exc |= 8;
+                P.Exc |= LateEntrance;
             }
             if (Arr.Startpay_Active && T < Arr.Startpay)
             {
@@ -202,7 +202,7 @@ namespace Fcalc
             {
                 T = Arr.In;
             }
-            if (Arr.Addlatein_Active && (P.Exc & 8) == 8)
+            if (Arr.Addlatein_Active && (P.Exc & LateEntrance) == LateEntrance)
             {
                 T = T + Arr.Addlatein;
             }

@@ -38,14 +38,14 @@ namespace Fcalc
                 {
                     if (minstart < W1)
                     {
-                        brexc |= 0x04;
+                        brexc |= EarlyEntrance;
                     }
                 }
                 if (In.Latein_Active)
                 {
                     if (minstart > W2)
                     {
-                        brexc |= 0x08;
+                        brexc |= LateEntrance;
                     }
                 }
             }

@@ -93,7 +93,7 @@ namespace VelraNix {
                     e.Handled = true;
                     return;
                 }
-            } else if (e.KeyChar == (char)(Keys)27) {
+            } else if (e.KeyChar == (char)Keys.Escape) {
                 if (!textBox1.ReadOnly) {
                     textBox1.Text = old_value;
                 }
