@@ -1,6 +1,4 @@
 using System;
-using System.Linq;
-using System.Windows.Forms;
 using System.Data;
 using System.Collections;
 
@@ -61,21 +59,20 @@ namespace Fcalc
             {
                 Abs.toDayAbs = Abs.yesterdayAbs;
                 Abs.Active = true;
-                Fcalc.Algoritm.Daydef d = (Fcalc.Algoritm.Daydef)Schedule[0];
-                int Total = d.Total;
-                Fcalc.Algoritm.Times time = new Times();
+                Daydef D = (Daydef)Schedule[0];
+                int Total = D.Total;
+                Times time = new Times();
                 time.Abs = true;
                 time.Code = "T" + Abs.yesterdayAbs;
-                Fcalc.Algoritm.ArrivalWindow d1 = (Fcalc.Algoritm.ArrivalWindow)Schedule[1];
-                time.start = d1.In;
-                Fcalc.Algoritm.ExitWindow d2 = (Fcalc.Algoritm.ExitWindow)Schedule[2];
+                ArrivalWindow Arr = (ArrivalWindow)Schedule[1];
+                time.start = Arr.In;
                 time.stop = time.start + Total;
                 for (int i = 0; i < 3; i++)
                 {
-                    Fcalc.Algoritm.Break d3 = (Fcalc.Algoritm.Break)Schedule[i + 3];
-                    if (d3.Active && d3.Breakmaystart >= time.start && d3.Breakmayend <= time.stop)
+                    Break B = (Break)Schedule[i + 3];
+                    if (B.Active && B.Breakmaystart >= time.start && B.Breakmayend <= time.stop)
                     {
-                        time.stop = time.stop + d3.Length;
+                        time.stop = time.stop + B.Length;
                     }
                 }
                 s1.Add(time);
@@ -83,184 +80,184 @@ namespace Fcalc
             RoundPunches(Punches, Schedule);
             for (int i = 0; i < Punches.Count - 1; i++)
             {
-                Calculate.Punch d4 = (Calculate.Punch)Punches[i];
-                Calculate.Punch d5 = (Calculate.Punch)Punches[i + 1];
-                if (d4.RoundedTime > d5.RoundedTime)
+                Calculate.Punch P = (Calculate.Punch)Punches[i];
+                Calculate.Punch P2 = (Calculate.Punch)Punches[i + 1];
+                if (P.RoundedTime > P2.RoundedTime)
                 {
-                    d5.RoundedTime = d4.RoundedTime;
+                    P2.RoundedTime = P.RoundedTime;
                 }
-                Punches[i + 1] = d5;
+                Punches[i + 1] = P2;
             }
 
             for (int i = 0; i < Punches.Count; i += 2)
             {
-                Fcalc.Algoritm.Times d1 = new Times();
-                Calculate.Punch d2 = (Calculate.Punch)Punches[i];
-                Calculate.Punch d3 = (Calculate.Punch)Punches[i + 1];
-                if (d2.Type == 1)
+                Times t = new Times();
+                Calculate.Punch P = (Calculate.Punch)Punches[i];
+                Calculate.Punch P2 = (Calculate.Punch)Punches[i + 1];
+                if (P.Type == 1)
                 {
-                    if (d3.Type == 2)
+                    if (P2.Type == 2)
                     {
-                        d1.start = d2.RoundedTime;
-                        d1.stop = d3.RoundedTime;
-                        d1.Code = "S0";
-                        d1.Abs = false;
-                        s1.Add(d1);
+                        t.start = P.RoundedTime;
+                        t.stop = P2.RoundedTime;
+                        t.Code = "S0";
+                        t.Abs = false;
+                        s1.Add(t);
                     }
-                    if (d3.Type == 4)
+                    if (P2.Type == 4)
                     {
-                        d1.start = d2.RoundedTime;
-                        d1.stop = d3.RoundedTime;
-                        d1.Code = "S0";
-                        d1.Abs = false;
-                        s1.Add(d1);
+                        t.start = P.RoundedTime;
+                        t.stop = P2.RoundedTime;
+                        t.Code = "S0";
+                        t.Abs = false;
+                        s1.Add(t);
                         if ((i + 2) < Punches.Count)
                         {
-                            Calculate.Punch d4 = (Calculate.Punch)Punches[i + 2];
-                            if (d4.Type == 1 | d4.Type == 5)
+                            Calculate.Punch P3 = (Calculate.Punch)Punches[i + 2];
+                            if (P3.Type == 1 | P3.Type == 5)
                             {
-                                d1 = new Fcalc.Algoritm.Times();
-                                d1.start = d3.RoundedTime;
-                                d1.stop = d4.RoundedTime;
-                                d1.Code = "T" + d3.Tcls;
-                                d1.Abs = true;
-                                s1.Add(d1);
+                                t = new Times();
+                                t.start = P2.RoundedTime;
+                                t.stop = P3.RoundedTime;
+                                t.Code = "T" + P2.Tcls;
+                                t.Abs = true;
+                                s1.Add(t);
                             }
                         }
                         else
                         {
-                            Fcalc.Algoritm.ExitWindow d5 = (Fcalc.Algoritm.ExitWindow)Schedule[2];
-                            if (d1.stop < d5.Out)
+                            ExitWindow Ex = (ExitWindow)Schedule[2];
+                            if (t.stop < Ex.Out)
                             {
-                                d1 = new Fcalc.Algoritm.Times();
-                                d1.start = d3.RoundedTime;
-                                d1.stop = d5.Out;
-                                d1.Code = "T" + d3.Tcls;
-                                d1.Abs = true;
-                                s1.Add(d1);
+                                t = new Times();
+                                t.start = P2.RoundedTime;
+                                t.stop = Ex.Out;
+                                t.Code = "T" + P2.Tcls;
+                                t.Abs = true;
+                                s1.Add(t);
                             }
                         }
                     }
                 }
-                if (d2.Type == 3)
+                if (P.Type == 3)
                 {
                     if (i == 0)
                     {
-                        Fcalc.Algoritm.ArrivalWindow d4 = (Fcalc.Algoritm.ArrivalWindow)Schedule[1];
-                        if (d2.RoundedTime > d4.In)
+                        ArrivalWindow Arr = (ArrivalWindow)Schedule[1];
+                        if (P.RoundedTime > Arr.In)
                         {
-                            d1.start = d4.In;
-                            d1.stop = d2.RoundedTime;
-                            d1.Code = "T" + d2.Tcls;
-                            d1.Abs = true;
-                            s1.Add(d1);
+                            t.start = Arr.In;
+                            t.stop = P.RoundedTime;
+                            t.Code = "T" + P.Tcls;
+                            t.Abs = true;
+                            s1.Add(t);
                         }
                     }
                     else
                     {
-                        Calculate.Punch d5 = (Fcalc.Calculate.Punch)Punches[i - 1];
-                        if (d5.Type == 2 | d5.Type == 4)
+                        Calculate.Punch Prev = (Calculate.Punch)Punches[i - 1];
+                        if (Prev.Type == 2 | Prev.Type == 4)
                         {
-                            d1.start = d5.RoundedTime;
-                            d1.stop = d2.RoundedTime;
-                            d1.Code = "T" + d2.Tcls;
-                            d1.Abs = true;
-                            s1.Add(d1);
+                            t.start = Prev.RoundedTime;
+                            t.stop = P.RoundedTime;
+                            t.Code = "T" + P.Tcls;
+                            t.Abs = true;
+                            s1.Add(t);
                         }
                     }
-                    if (d3.Type == 2)
+                    if (P2.Type == 2)
                     {
-                        d1.start = d2.RoundedTime;
-                        d1.stop = d3.RoundedTime;
-                        d1.Code = "S0";
-                        d1.Abs = false;
-                        s1.Add(d1);
+                        t.start = P.RoundedTime;
+                        t.stop = P2.RoundedTime;
+                        t.Code = "S0";
+                        t.Abs = false;
+                        s1.Add(t);
                     }
-                    if (d3.Type == 4)
+                    if (P2.Type == 4)
                     {
-                        d1.start = d2.RoundedTime;
-                        d1.stop = d3.RoundedTime;
-                        d1.Code = "S0";
-                        d1.Abs = false;
-                        s1.Add(d1);
+                        t.start = P.RoundedTime;
+                        t.stop = P2.RoundedTime;
+                        t.Code = "S0";
+                        t.Abs = false;
+                        s1.Add(t);
                         if ((i + 2) < Punches.Count)
                         {
-                            Calculate.Punch d4 = (Calculate.Punch)Punches[i + 2];
-                            if (d4.Type == 1 | d4.Type == 5)
+                            Calculate.Punch P3 = (Calculate.Punch)Punches[i + 2];
+                            if (P3.Type == 1 | P3.Type == 5)
                             {
-                                d1 = new Fcalc.Algoritm.Times();
-                                d1.start = d3.RoundedTime;
-                                d1.stop = d4.RoundedTime;
-                                d1.Code = "T" + d3.Tcls;
-                                d1.Abs = true;
-                                s1.Add(d1);
+                                t = new Times();
+                                t.start = P2.RoundedTime;
+                                t.stop = P3.RoundedTime;
+                                t.Code = "T" + P2.Tcls;
+                                t.Abs = true;
+                                s1.Add(t);
                             }
                         }
                         else
                         {
-                            Fcalc.Algoritm.ExitWindow d5 = (Fcalc.Algoritm.ExitWindow)Schedule[2];
-                            if (d1.stop < d5.Out)
+                            ExitWindow Ex = (ExitWindow)Schedule[2];
+                            if (t.stop < Ex.Out)
                             {
-                                d1 = new Fcalc.Algoritm.Times();
-                                d1.start = d3.RoundedTime;
-                                d1.stop = d5.Out;
-                                d1.Code = "T" + d3.Tcls;
-                                d1.Abs = true;
-                                s1.Add(d1);
+                                t = new Times();
+                                t.start = P2.RoundedTime;
+                                t.stop = Ex.Out;
+                                t.Code = "T" + P2.Tcls;
+                                t.Abs = true;
+                                s1.Add(t);
                             }
                         }
                     }
                 }
-                if (d2.Type == 5)
+                if (P.Type == 5)
                 {
-                    if (d3.Type == 0)
+                    if (P2.Type == 0)
                     {
-                        Fcalc.Algoritm.ExitWindow d4 = (Fcalc.Algoritm.ExitWindow)Schedule[2];
-                        if (d2.RoundedTime < d4.Out)
+                        ExitWindow Ex = (ExitWindow)Schedule[2];
+                        if (P.RoundedTime < Ex.Out)
                         {
-                            d1.start = d2.RoundedTime;
-                            d1.stop = d4.Out;
-                            d1.Code = "T" + d2.Tcls;
-                            d1.Abs = false;
-                            s1.Add(d1);
+                            t.start = P.RoundedTime;
+                            t.stop = Ex.Out;
+                            t.Code = "T" + P.Tcls;
+                            t.Abs = false;
+                            s1.Add(t);
                         }
                     }
-                    if (d3.Type == 2 | (d3.Type == 4))
+                    if (P2.Type == 2 | (P2.Type == 4))
                     {
-                        d1.start = d2.RoundedTime;
-                        d1.stop = d3.RoundedTime;
-                        d1.Code = "T" + d2.Tcls;
-                        d1.Abs = false;
-                        s1.Add(d1);
+                        t.start = P.RoundedTime;
+                        t.stop = P2.RoundedTime;
+                        t.Code = "T" + P.Tcls;
+                        t.Abs = false;
+                        s1.Add(t);
                     }
-                    if (d3.Type == 4)
+                    if (P2.Type == 4)
                     {
                         if ((i + 2) < Punches.Count)
                         {
-                            Calculate.Punch d4 = (Calculate.Punch)Punches[i + 2];
-                            if (d4.Type == 1 | (d4.Type == 5))
+                            Calculate.Punch P3 = (Calculate.Punch)Punches[i + 2];
+                            if (P3.Type == 1 | (P3.Type == 5))
                             {
-                                d1 = new Fcalc.Algoritm.Times();
-                                d1.start = d3.RoundedTime;
-                                d1.stop = d4.RoundedTime;
-                                d1.Code = "T" + d3.Tcls;
-                                d1.Abs = true;
-                                s1.Add(d1);
+                                t = new Times();
+                                t.start = P2.RoundedTime;
+                                t.stop = P3.RoundedTime;
+                                t.Code = "T" + P2.Tcls;
+                                t.Abs = true;
+                                s1.Add(t);
                             }
                         }
                         else
                         {
-                            Fcalc.Algoritm.ExitWindow d5 = (Fcalc.Algoritm.ExitWindow)Schedule[2];
-                            if (d1.start < d5.Out)
+                            ExitWindow Ex = (ExitWindow)Schedule[2];
+                            if (t.start < Ex.Out)
                             {
-                                d1 = new Fcalc.Algoritm.Times();
-                                d1.start = d3.RoundedTime;
-                                d1.stop = d5.Out;
-                                d1.Code = "T" + d3.Tcls;
-                                d1.Abs = true;
-                                if (d1.start < d1.stop)
+                                t = new Times();
+                                t.start = P2.RoundedTime;
+                                t.stop = Ex.Out;
+                                t.Code = "T" + P2.Tcls;
+                                t.Abs = true;
+                                if (t.start < t.stop)
                                 {
-                                    s1.Add(d1);
+                                    s1.Add(t);
                                 }
                             }
                         }
@@ -269,7 +266,7 @@ namespace Fcalc
             }
             for (int i = 0; i < s1.Count; i++)
             {
-                Fcalc.Algoritm.Times d = (Fcalc.Algoritm.Times)s1[i];
+                Times d = (Times)s1[i];
                 if (d.Code.StartsWith("T"))
                 {
                     d.Abs = Is_TCLS_Absence(d.Code.Substring(1), ref TCLS);
@@ -280,7 +277,7 @@ namespace Fcalc
             {
                 for (int i = 0; i < s1.Count; i++)
                 {
-                    Fcalc.Algoritm.Times d = (Fcalc.Algoritm.Times)s1[i];
+                    Times d = (Times)s1[i];
                     if (d.Code.StartsWith("T"))
                     {
                         string tcls_pk = d.Code.Substring(1);
@@ -292,52 +289,52 @@ namespace Fcalc
 
                                 if (r["INSIDEINOUT"].ToString() == "1")
                                 {
-                                    Fcalc.Algoritm.ArrivalWindow d1 = (Fcalc.Algoritm.ArrivalWindow)Schedule[1];
-                                    Fcalc.Algoritm.ExitWindow d2 = (Fcalc.Algoritm.ExitWindow)Schedule[2];
-                                    if (d.start < d1.In & d.stop >= d1.In & d.stop <= d2.Out)
+                                    ArrivalWindow Arr = (ArrivalWindow)Schedule[1];
+                                    ExitWindow Ex = (ExitWindow)Schedule[2];
+                                    if (d.start < Arr.In & d.stop >= Arr.In & d.stop <= Ex.Out)
                                     {
-                                        Fcalc.Algoritm.Times tmp1 = new Fcalc.Algoritm.Times();
+                                        Times tmp1 = new Times();
                                         tmp1.Code = "S0";
                                         tmp1.Abs = false;
                                         tmp1.start = d.start;
-                                        tmp1.stop = d1.In;
+                                        tmp1.stop = Arr.In;
                                         s1.Add(tmp1);
-                                        d.start = d1.In;
+                                        d.start = Arr.In;
                                         s1[i] = d;
                                     }
-                                    if (d.start < d1.In & d.stop >= d1.In & d.stop > d2.Out)
+                                    if (d.start < Arr.In & d.stop >= Arr.In & d.stop > Ex.Out)
                                     {
-                                        Fcalc.Algoritm.Times tmp1 = new Fcalc.Algoritm.Times();
+                                        Times tmp1 = new Times();
                                         tmp1.Code = "S0";
                                         tmp1.Abs = false;
                                         tmp1.start = d.start;
-                                        tmp1.stop = d1.In;
+                                        tmp1.stop = Arr.In;
                                         s1.Add(tmp1);
-                                        tmp1 = new Fcalc.Algoritm.Times();
+                                        tmp1 = new Times();
                                         tmp1.Code = "S0";
                                         tmp1.Abs = false;
-                                        tmp1.start = d2.Out;
+                                        tmp1.start = Ex.Out;
                                         tmp1.stop = d.stop;
                                         s1.Add(tmp1);
-                                        d.start = d1.In;
-                                        d.stop = d2.Out;
+                                        d.start = Arr.In;
+                                        d.stop = Ex.Out;
                                         s1[i] = d;
                                     }
-                                    if (d.start < d1.In & d.stop < d1.In)
+                                    if (d.start < Arr.In & d.stop < Arr.In)
                                     {
                                         d.Abs = false;
                                         d.Code = "S0";
                                         s1[i] = d;
                                     }
-                                    if (d.start >= d1.In & d.stop > d2.Out)
+                                    if (d.start >= Arr.In & d.stop > Ex.Out)
                                     {
-                                        Fcalc.Algoritm.Times tmp1 = new Fcalc.Algoritm.Times();
+                                        Times tmp1 = new Times();
                                         tmp1.Code = "S0";
                                         tmp1.Abs = false;
-                                        tmp1.start = d2.Out;
+                                        tmp1.start = Ex.Out;
                                         tmp1.stop = d.stop;
                                         s1.Add(tmp1);
-                                        d.stop = d2.Out;
+                                        d.stop = Ex.Out;
                                         s1[i] = d;
                                     }
                                 }
@@ -356,25 +353,25 @@ namespace Fcalc
             s1 = CountFlexArrival(s1, Schedule);
             s1 = CountFlexExit(s1, Schedule);
 
-            s.Exception = s.Exception | ((Fcalc.Algoritm.Daydef)Schedule[0]).Brexc;
-            foreach (Calculate.Punch d1 in Punches)
+            s.Exception = s.Exception | ((Daydef)Schedule[0]).Brexc;
+            foreach (Calculate.Punch P in Punches)
             {
-                if (d1.Type == 1 | d1.Type == 3 | d1.Type == 5)
+                if (P.Type == 1 | P.Type == 3 | P.Type == 5)
                 {
-                    s.S31 = d1.Time;
+                    s.S31 = P.Time;
                     break;
                 }
             }
             for (int i = Punches.Count - 1; i >= 0; i--)
             {
-                Calculate.Punch d1 = (Calculate.Punch)Punches[i];
-                if (d1.Type == 2 | d1.Type == 4)
+                Calculate.Punch P = (Calculate.Punch)Punches[i];
+                if (P.Type == 2 | P.Type == 4)
                 {
-                    s.S32 = d1.Time;
+                    s.S32 = P.Time;
                     break;
                 }
             }
-            Fcalc.Algoritm.ArrivalWindow aw = (Fcalc.Algoritm.ArrivalWindow)Schedule[1];
+            ArrivalWindow aw = (ArrivalWindow)Schedule[1];
             foreach (Times t in aw.FlexPlus)
             {
                 s.S11.Add(t);
@@ -383,7 +380,7 @@ namespace Fcalc
             {
                 s.S12.Add(t);
             }
-            Fcalc.Algoritm.Break br = (Fcalc.Algoritm.Break)Schedule[3];
+            Break br = (Break)Schedule[3];
             foreach (Times t in br.FlexPlus)
             {
                 s.S11.Add(t);
@@ -392,7 +389,7 @@ namespace Fcalc
             {
                 s.S12.Add(t);
             }
-            br = (Fcalc.Algoritm.Break)Schedule[4];
+            br = (Break)Schedule[4];
             foreach (Times t in br.FlexPlus)
             {
                 s.S11.Add(t);
@@ -401,7 +398,7 @@ namespace Fcalc
             {
                 s.S12.Add(t);
             }
-            br = (Fcalc.Algoritm.Break)Schedule[5];
+            br = (Break)Schedule[5];
             foreach (Times t in br.FlexPlus)
             {
                 s.S11.Add(t);
@@ -410,7 +407,7 @@ namespace Fcalc
             {
                 s.S12.Add(t);
             }
-            Fcalc.Algoritm.ExitWindow ew = (Fcalc.Algoritm.ExitWindow)Schedule[2];
+            ExitWindow ew = (ExitWindow)Schedule[2];
             foreach (Times t in ew.FlexPlus)
             {
                 s.S11.Add(t);
@@ -421,21 +418,21 @@ namespace Fcalc
             }
             for (int i = 3; i < 6; i++)
             {
-                Fcalc.Algoritm.Break d2 = (Fcalc.Algoritm.Break)Schedule[i];
-                foreach (Times t in d2.Programdeductedbreak)
+                Break B = (Break)Schedule[i];
+                foreach (Times t in B.Programdeductedbreak)
                 {
                     s.S09.Add(t);
                     s.S22.Add(t);
                 }
-                foreach (Times t in d2.Breakdeducted)
+                foreach (Times t in B.Breakdeducted)
                 {
                     s.S09.Add(t);
                 }
-                foreach (Times t in d2.ValidPunchedBreaktime)
+                foreach (Times t in B.ValidPunchedBreaktime)
                 {
                     s.S09.Add(t);
                 }
-                foreach (Times t in d2.Breakpaid)
+                foreach (Times t in B.Breakpaid)
                 {
                     s.S10.Add(t);
                 }
@@ -446,12 +443,12 @@ namespace Fcalc
                 if (t.Code.StartsWith("S")) { s.S01.Add(t); }
                 else s.S02.Add(t);
             }
-            aw = (Fcalc.Algoritm.ArrivalWindow)Schedule[1];
+            aw = (ArrivalWindow)Schedule[1];
             foreach (Times t in s.S01)
             {
                 if (t.start < aw.In & t.stop > aw.In)
                 {
-                    Fcalc.Algoritm.Times t1 = new Times();
+                    Times t1 = new Times();
                     t1.start = t.start;
                     t1.stop = aw.In;
                     t1.Abs = t.Abs;
@@ -466,7 +463,7 @@ namespace Fcalc
                 {
                     if (t.start < aw.Earlyin & t.stop > aw.Earlyin)
                     {
-                        Fcalc.Algoritm.Times t1 = new Fcalc.Algoritm.Times();
+                        Times t1 = new Times();
                         t1.start = t.start;
                         t1.stop = aw.Earlyin;
                         t1.Abs = t.Abs;
@@ -479,12 +476,12 @@ namespace Fcalc
                     }
                 }
             }
-            ew = (Fcalc.Algoritm.ExitWindow)Schedule[2];
+            ew = (ExitWindow)Schedule[2];
             foreach (Times t in s.S01)
             {
                 if (t.start < ew.Out & t.stop > ew.Out)
                 {
-                    Fcalc.Algoritm.Times t1 = new Fcalc.Algoritm.Times();
+                    Times t1 = new Times();
                     t1.start = ew.Out;
                     t1.stop = t.stop;
                     t1.Abs = t.Abs;
@@ -499,7 +496,7 @@ namespace Fcalc
                 {
                     if (t.start < ew.Lateout & t.stop > ew.Lateout)
                     {
-                        Fcalc.Algoritm.Times t1 = new Fcalc.Algoritm.Times();
+                        Times t1 = new Times();
                         t1.start = ew.Lateout;
                         t1.stop = t.stop;
                         t1.Abs = t.Abs;
@@ -512,13 +509,13 @@ namespace Fcalc
                     }
                 }
             }
-            aw = (Fcalc.Algoritm.ArrivalWindow)Schedule[1];
-            ew = (Fcalc.Algoritm.ExitWindow)Schedule[2];
+            aw = (ArrivalWindow)Schedule[1];
+            ew = (ExitWindow)Schedule[2];
             foreach (Times p in s1)
             {
                 if (p.stop > aw.In & p.stop <= ew.Out & p.start < aw.In)
                 {
-                    Fcalc.Algoritm.Times t = new Times();
+                    Times t = new Times();
                     t.start = aw.In;
                     t.stop = p.stop;
                     t.Abs = p.Abs;
@@ -531,7 +528,7 @@ namespace Fcalc
                 }
                 if (p.stop > ew.Out & p.start < ew.Out & p.start >= aw.In)
                 {
-                    Fcalc.Algoritm.Times t = new Times();
+                    Times t = new Times();
                     t.start = p.start;
                     t.stop = ew.Out;
                     t.Abs = p.Abs;
@@ -540,7 +537,7 @@ namespace Fcalc
                 }
                 if (p.stop > ew.Out & p.start < aw.In)
                 {
-                    Fcalc.Algoritm.Times t = new Times();
+                    Times t = new Times();
                     t.start = aw.In;
                     t.stop = ew.Out;
                     t.Abs = p.Abs;
@@ -551,15 +548,15 @@ namespace Fcalc
 
 
             s.S13 = 0;
-            foreach (Fcalc.Algoritm.Times t in s.S11)
+            foreach (Times t in s.S11)
             {
                 s.S13 = s.S13 + (t.stop - t.start);
             }
-            foreach (Fcalc.Algoritm.Times t in s.S12)
+            foreach (Times t in s.S12)
             {
                 s.S13 = s.S13 - (t.stop - t.start);
             }
-            Fcalc.Algoritm.Daydef day = (Fcalc.Algoritm.Daydef)Schedule[0];
+            Daydef day = (Daydef)Schedule[0];
             s.S14 = day.Total;
             s.S15 = 0;
             s.S16 = day.Total;
@@ -575,7 +572,7 @@ namespace Fcalc
                 }
             }
 
-            aw = (Fcalc.Algoritm.ArrivalWindow)Schedule[1];
+            aw = (ArrivalWindow)Schedule[1];
             s.S18 = aw.In;
             if (aw.Earlyin_Active)
             {
@@ -586,7 +583,7 @@ namespace Fcalc
             {
                 s.S19 = aw.Latein;
             }
-            ew = (Fcalc.Algoritm.ExitWindow)Schedule[2];
+            ew = (ExitWindow)Schedule[2];
             s.S20 = ew.Out;
             if (ew.Earlyout_Active)
             {
@@ -597,18 +594,18 @@ namespace Fcalc
             {
                 s.S21 = ew.Lateout;
             }
-            aw = (Fcalc.Algoritm.ArrivalWindow)Schedule[1];
+            aw = (ArrivalWindow)Schedule[1];
             s.S26 = aw.In;
-            ew = (Fcalc.Algoritm.ExitWindow)Schedule[2];
+            ew = (ExitWindow)Schedule[2];
             s.S27 = ew.Out;
 
-            Fcalc.Algoritm.Times c = new Fcalc.Algoritm.Times();
+            Times c = new Times();
             c.start = -1440;
             c.stop = 1439;
             s.S28.Add(c);
             s.S33 = 0;
 
-            foreach (Fcalc.Algoritm.Times t in s.S02)
+            foreach (Times t in s.S02)
             {
                 string TCLS_PK = t.Code.Substring(1);
                 int TCLS_Len = t.stop - t.start;
@@ -621,18 +618,18 @@ namespace Fcalc
                     float Mult = 0;
                     float.TryParse(ack_mult, out Mult);
                     Mult = Mult * TCLS_Len;
-                    Fcalc.Algoritm.Ack a = new Ack();
+                    Ack a = new Ack();
                     a.Id = ack_id;
                     a.amount = Mult;
                     s.ACKTCLS.Add(a);
                 }
             }
-            for (int i = s.ACKTCLS.Count - 1; i >= 0; i += -1)
+            for (int i = s.ACKTCLS.Count - 1; i >= 0; i--)
             {
-                Fcalc.Algoritm.Ack a = (Fcalc.Algoritm.Ack)s.ACKTCLS[i];
-                for (int j = i - 1; j >= 0; j += -1)
+                Ack a = (Ack)s.ACKTCLS[i];
+                for (int j = i - 1; j >= 0; j--)
                 {
-                    Fcalc.Algoritm.Ack a1 = (Fcalc.Algoritm.Ack)s.ACKTCLS[j];
+                    Ack a1 = (Ack)s.ACKTCLS[j];
                     if (a.Id == a1.Id)
                     {
                         a1.amount = a1.amount + a.amount;

@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Collections;
-using System.Windows.Forms;
 
 namespace Fcalc
 {

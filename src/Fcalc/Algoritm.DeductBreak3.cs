@@ -58,12 +58,12 @@ namespace Fcalc
 				tmpTime.Abs = false;
 				CurBreak.Punchedbreak.Add(tmpTime);
 			}
-			int Püunched = 0;
+			int PunchedLength = 0;
 			foreach(Times ctmpt in CurBreak.Punchedbreak)
 			{
-				Püunched = Püunched + (ctmpt.stop-ctmpt.start);
+				PunchedLength = PunchedLength + (ctmpt.stop-ctmpt.start);
 			}
-			if (Püunched == oneTime.stop - oneTime.start)
+			if (PunchedLength == oneTime.stop - oneTime.start)
 			{
 				EntireBreakdeducted = true;
 			}
@@ -149,7 +149,7 @@ namespace Fcalc
 						UnpunchedLength = UnpunchedLength - DeductfromTimeBand(UnpunchedLength,ref TimeBand,ref CurBreak,1);
 						UnpunchedLength = UnpunchedLength - DeductfromTimeBand(UnpunchedLength,ref TimeBand,ref CurBreak,2);
 						// Here we have calculated the minus flex that we have
-						Püunched = CurBreak.Length_unpunched_break - UnpunchedLength;
+						PunchedLength = CurBreak.Length_unpunched_break - UnpunchedLength;
 					}
 				}
 			}
@@ -196,11 +196,11 @@ namespace Fcalc
 					HBreakLength = BreakLength;
 				}
 			}
-			if (Püunched < LBreakLength)
+			if (PunchedLength < LBreakLength)
 			{
 				DayDef.Brexc = DayDef.Brexc | Shortbreak;
 			}
-			if (Püunched > HBreakLength)
+			if (PunchedLength > HBreakLength)
 			{
 				DayDef.Brexc = DayDef.Brexc | Longbreak;
 			}
@@ -209,9 +209,9 @@ namespace Fcalc
 			int LongReduction = 0;
 			if (Flexible == true)
 			{
-                if (Püunched < BreakLength)
+                if (PunchedLength < BreakLength)
                 {
-                    ShortReduction = BreakLength - Püunched;
+                    ShortReduction = BreakLength - PunchedLength;
                 }
                 if (ShortReduction > BreakLength - LBreakLength)
                 {
@@ -221,9 +221,9 @@ namespace Fcalc
                 {
                     ShortReduction = 0;
                 }
-                if (Püunched > BreakLength)
+                if (PunchedLength > BreakLength)
                 {
-                    LongReduction = Püunched - BreakLength;
+                    LongReduction = PunchedLength - BreakLength;
                 }
                 if (LongReduction > HBreakLength - BreakLength)
                 {
@@ -255,9 +255,9 @@ namespace Fcalc
 			 *	punched break if breaktime not is valid
 			 * Add the flexpluss and breakpaid afterwards
 			 */
-            if (Püunched < LBreakLength)
+            if (PunchedLength < LBreakLength)
             {
-                int LInkrement = LBreakLength - Püunched;
+                int LInkrement = LBreakLength - PunchedLength;
                 DataRow[] FoundRows;
                 FoundRows = Flex.Select("TYPE = 'T' and ABS = TRUE", "FROM DESC");
                 foreach (DataRow MyR in FoundRows)
@@ -576,7 +576,7 @@ namespace Fcalc
 					}
 					else
 					{
-						Püunched = Püunched + (MyR.stop-MyR.start);
+						PunchedLength = PunchedLength + (MyR.stop-MyR.start);
 					}
 				}
 
@@ -778,14 +778,14 @@ namespace Fcalc
 						}
 						else
 						{
-							Püunched = Püunched + (MyR.stop-MyR.start);
+							PunchedLength = PunchedLength + (MyR.stop-MyR.start);
 						}
 					}
 				}
 
-				if (Püunched < BreakLength)
+				if (PunchedLength < BreakLength)
 				{
-					int BInkrement = BreakLength - Püunched;
+					int BInkrement = BreakLength - PunchedLength;
 					DataRow[] FoundRows;
 					FoundRows = Flex.Select("TYPE = 'T' and ABS = TRUE", "FROM DESC");
 
@@ -1216,7 +1216,7 @@ namespace Fcalc
 							tempTime.start = Rfrom;
 							tempTime.stop = Rto;
 							CurBreak.FlexMinus.Add(tempTime);							
-							Püunched = Püunched + Rto - Rfrom;
+							PunchedLength = PunchedLength + Rto - Rfrom;
 							LongReduction = LongReduction - (Rto-Rfrom);
 						}
 						else
@@ -1228,7 +1228,7 @@ namespace Fcalc
 							tempTime.start = Rto - LongReduction;
 							tempTime.stop = Rto;
 							CurBreak.FlexMinus.Add(tempTime);							
-							Püunched = Püunched + LongReduction;
+							PunchedLength = PunchedLength + LongReduction;
 							LongReduction = 0;
 						}
 					}

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Data;
-using System.Linq;
 
 namespace Fcalc {
     partial class Algoritm {

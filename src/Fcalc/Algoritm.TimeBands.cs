@@ -1,7 +1,6 @@
 using System;
 
 using System.Collections;
-using System.Windows.Forms;
 using System.Data;
 
 namespace Fcalc
@@ -604,9 +603,9 @@ namespace Fcalc
 
             ArrayList arr = T.S02;
             arr = SortTimesInStartOrder(arr);
-            int we = arr.Count;
+            int count = arr.Count;
 
-            for (int tn = 0; tn < we; tn++)
+            for (int tn = 0; tn < count; tn++)
             {
                 Times i = (Times)arr[tn];
                 if (i.Code.Substring(1) == TclsSource)
@@ -643,10 +642,10 @@ namespace Fcalc
 
             ArrayList arr = T.S02;
             arr = SortTimesInStartOrder(arr);
-            int we = arr.Count;
+            int count = arr.Count;
 
 
-            for (int tn = we; tn > 0; tn--)
+            for (int tn = count; tn > 0; tn--)
             {
                 Times i = (Times)arr[tn - 1];
                 if (i.Code.Substring(1) == TclsSource)
@@ -1005,11 +1004,11 @@ namespace Fcalc
                 for (int i = 0; i < T.S02.Count; i++)
                 {
                     Times S = (Times)T.S02[i];
-                    int tenat = 10000;
-                    int.TryParse(S.Code.Substring(1), out tenat);
-                    if (tenat < TCLSnr)
+                    int nr = 10000;
+                    int.TryParse(S.Code.Substring(1), out nr);
+                    if (nr < TCLSnr)
                     {
-                        TCLSnr = tenat;
+                        TCLSnr = nr;
                     }
                 }
 
