@@ -8,16 +8,16 @@ namespace Fcalc
 	{
 		private ArrayList DeductBreak2(System.Collections.ArrayList TimeBand,System.Collections.ArrayList Sch,int brknr)
 				{
-				Break v = (Break)Sch[brknr+2];
-				v.Breakdeducted = new ArrayList();
-				v.Programdeductedbreak= new ArrayList();
-				v.Punchedbreak= new ArrayList();
-				v.Breakpaid= new ArrayList();
-				v.FlexPlus= new ArrayList();
-				v.FlexMinus= new ArrayList();
-				Sch[brknr+2]=v;
+				Break CurBreak = (Break)Sch[brknr+2];
+				CurBreak.Breakdeducted = new ArrayList();
+				CurBreak.Programdeductedbreak= new ArrayList();
+				CurBreak.Punchedbreak= new ArrayList();
+				CurBreak.Breakpaid= new ArrayList();
+				CurBreak.FlexPlus= new ArrayList();
+				CurBreak.FlexMinus= new ArrayList();
+				Sch[brknr+2]=CurBreak;
 			bool NoDeduction=false;
-				if (!v.Active)
+				if (!CurBreak.Active)
 				{
 					return TimeBand;
 				}
@@ -25,8 +25,8 @@ namespace Fcalc
 				bool FreeBreakdef=Tdef.FlexBr;
 
 
-				int freestart		=v.Breakmaystart;
-				int freestop		=v.Breakmayend;
+				int freestart		=CurBreak.Breakmaystart;
+				int freestop		=CurBreak.Breakmayend;
 
 				s_times NewTime;
 				NewTime.start=freestart;
@@ -45,7 +45,7 @@ namespace Fcalc
 					Tbl.Add(nt);
 				}
 				Tbl= xor_Times(Tbl,stbl,freestart,freestop); 
-				v.Punchedbreak= new ArrayList();
+				CurBreak.Punchedbreak= new ArrayList();
 				foreach (s_times s in Tbl)
 				{
 					Times tms = new Times();
@@ -53,12 +53,12 @@ namespace Fcalc
 					tms.stop=s.stop;
 					tms.Code="P0";
 					tms.Abs=false;
-					v.Punchedbreak.Add(tms);
+					CurBreak.Punchedbreak.Add(tms);
 				}
 				{
 					
 					int l=0;
-					foreach (Times tms in v.Punchedbreak)
+					foreach (Times tms in CurBreak.Punchedbreak)
 					{
 						l=l+tms.stop-tms.start;
 					}
@@ -67,7 +67,7 @@ namespace Fcalc
 						NoDeduction=true;
 					}
 				{
-				int MinBreakLength = v.Length;
+				int MinBreakLength = CurBreak.Length;
 				Tbl= new ArrayList();
 				for (int c=0;c<TimeBand.Count;c++)
 				{
@@ -88,11 +88,11 @@ namespace Fcalc
 				}
 				if (m==freestop-freestart)
 				{
-					if (v.puncbreak)
+					if (CurBreak.puncbreak)
 						Tdef.Brexc=Tdef.Brexc | UnpunchedBreak;
-					if (v.Length_unpunched_break_active)
+					if (CurBreak.Length_unpunched_break_active)
 					{
-						MinBreakLength=v.Length_unpunched_break ;
+						MinBreakLength=CurBreak.Length_unpunched_break ;
 					}
 				}		
 				if (MinBreakLength<0)
@@ -104,13 +104,13 @@ namespace Fcalc
 					MinBreakLength=freestop-freestart;
 				}
 				int PaidBreak=0;
-				if (v.paidbreak)
+				if (CurBreak.paidbreak)
 					PaidBreak=MinBreakLength;
 				int MinBreakPaid=MinBreakLength;
-				if (v.Length_min_active)
+				if (CurBreak.Length_min_active)
 				{
-					if (v.Length_min<MinBreakPaid)
-						MinBreakPaid=v.Length_min;
+					if (CurBreak.Length_min<MinBreakPaid)
+						MinBreakPaid=CurBreak.Length_min;
 					if (MinBreakPaid<0)
 					{
 						MinBreakPaid=0;
@@ -121,10 +121,10 @@ namespace Fcalc
 					}
 				}
 				int MaxBreakPaid=MinBreakLength;
-				if (v.Length_max_active) 
+				if (CurBreak.Length_max_active) 
 				{
-					if (v.Length_max>MaxBreakPaid)
-						MaxBreakPaid=v.Length_max;
+					if (CurBreak.Length_max>MaxBreakPaid)
+						MaxBreakPaid=CurBreak.Length_max;
 					if (MaxBreakPaid>freestop-freestart)
 					{
 						MaxBreakPaid=freestop-freestart;
@@ -210,7 +210,7 @@ namespace Fcalc
 							bt.Code=RowTp+RowNr;
 							bt.start=nstop;
 							bt.stop=freestop	;
-							v.Programdeductedbreak.Add(bt);
+							CurBreak.Programdeductedbreak.Add(bt);
 							ib_minflex=ib_minflex-INR_min;
 						}	
 						else if (RowStart<freestart && RowStop>freestart && RowStop<=freestop)
@@ -224,7 +224,7 @@ namespace Fcalc
 							bt.Code=RowTp+RowNr;
 							bt.start=RowStop-INR_min;
 							bt.stop=RowStop	;
-							v.Programdeductedbreak.Add(bt);
+							CurBreak.Programdeductedbreak.Add(bt);
 							ib_minflex=ib_minflex-INR_min;
 						}
 						else if (RowStart>=freestart && RowStart<freestop && RowStop>freestop)
@@ -245,7 +245,7 @@ namespace Fcalc
 							bt.Code=RowTp+RowNr;
 							bt.start=freestop-INR_min;
 							bt.stop=freestop	;
-							v.Programdeductedbreak.Add(bt);
+							CurBreak.Programdeductedbreak.Add(bt);
 							ib_minflex=ib_minflex-INR_min;
 						}
 						else if (RowStart>=freestart && RowStop<=freestop)
@@ -259,7 +259,7 @@ namespace Fcalc
 							bt.Code=RowTp+RowNr;
 							bt.start=RowStop-INR_min;
 							bt.stop=RowStop	;
-							v.Programdeductedbreak.Add(bt);
+							CurBreak.Programdeductedbreak.Add(bt);
 							ib_minflex=ib_minflex-INR_min;
 						}
 					}
@@ -293,7 +293,7 @@ namespace Fcalc
 							bt.Code=RowTp+RowNr;
 							bt.start=nstop;
 							bt.stop=freestop	;
-							v.Programdeductedbreak.Add(bt);
+							CurBreak.Programdeductedbreak.Add(bt);
 							ib_minflex=ib_minflex-INR_min;
 						}	
 						else if (RowStart<freestart && RowStop>freestart && RowStop<=freestop)
@@ -307,7 +307,7 @@ namespace Fcalc
 							bt.Code=RowTp+RowNr;
 							bt.start=RowStop-INR_min;
 							bt.stop=RowStop	;
-							v.Programdeductedbreak.Add(bt);
+							CurBreak.Programdeductedbreak.Add(bt);
 							ib_minflex=ib_minflex-INR_min;
 						}
 						else if (RowStart>=freestart && RowStart<freestop && RowStop>freestop)
@@ -328,7 +328,7 @@ namespace Fcalc
 							bt.Code=RowTp+RowNr;
 							bt.start=freestop-INR_min;
 							bt.stop=freestop	;
-							v.Programdeductedbreak.Add(bt);
+							CurBreak.Programdeductedbreak.Add(bt);
 							ib_minflex=ib_minflex-INR_min;
 						}
 						else if (RowStart>=freestart && RowStop<=freestop)
@@ -342,7 +342,7 @@ namespace Fcalc
 							bt.Code=RowTp+RowNr;
 							bt.start=RowStop-INR_min;
 							bt.stop=RowStop	;
-							v.Programdeductedbreak.Add(bt);
+							CurBreak.Programdeductedbreak.Add(bt);
 							ib_minflex=ib_minflex-INR_min;
 						}
 					}
@@ -377,7 +377,7 @@ namespace Fcalc
 							bt.Code=RowTp+RowNr;
 							bt.start=nstop;
 							bt.stop=freestop	;
-							v.Programdeductedbreak.Add(bt);
+							CurBreak.Programdeductedbreak.Add(bt);
 							ib_minflex=ib_minflex-INR_min;
 						}	
 						else if (RowStart<freestart && RowStop>freestart && RowStop<=freestop)
@@ -391,7 +391,7 @@ namespace Fcalc
 							bt.Code=RowTp+RowNr;
 							bt.start=RowStop-INR_min;
 							bt.stop=RowStop	;
-							v.Programdeductedbreak.Add(bt);
+							CurBreak.Programdeductedbreak.Add(bt);
 							ib_minflex=ib_minflex-INR_min;
 						}
 						else if (RowStart>=freestart && RowStart<freestop && RowStop>freestop)
@@ -412,7 +412,7 @@ namespace Fcalc
 							bt.Code=RowTp+RowNr;
 							bt.start=freestop-INR_min;
 							bt.stop=freestop	;
-							v.Programdeductedbreak.Add(bt);
+							CurBreak.Programdeductedbreak.Add(bt);
 							ib_minflex=ib_minflex-INR_min;
 						}
 						else if (RowStart>=freestart && RowStop<=freestop)
@@ -426,7 +426,7 @@ namespace Fcalc
 							bt.Code=RowTp+RowNr;
 							bt.start=RowStop-INR_min;
 							bt.stop=RowStop	;
-							v.Programdeductedbreak.Add(bt);
+							CurBreak.Programdeductedbreak.Add(bt);
 							ib_minflex=ib_minflex-INR_min;
 						}
 					}
@@ -437,11 +437,11 @@ namespace Fcalc
 					if (a_row["FROM"].ToString()==a_row["TO"].ToString())
 						Deductions.Rows.RemoveAt(a);
 				}
-				for (int a=v.Programdeductedbreak.Count-1;a>=0;a--)
+				for (int a=CurBreak.Programdeductedbreak.Count-1;a>=0;a--)
 				{
-					Times NewTm=(Times)v.Programdeductedbreak[a];
+					Times NewTm=(Times)CurBreak.Programdeductedbreak[a];
 					if (NewTm.start==NewTm.stop)
-						v.Programdeductedbreak.RemoveAt(a);
+						CurBreak.Programdeductedbreak.RemoveAt(a);
 					else l = l+NewTm.stop-NewTm.start;
 				}
 				if (FlexPlus > 0)
@@ -476,7 +476,7 @@ namespace Fcalc
 							bt.stop=freestop	;
 							bt.Abs=RowAbs;
 							bt.Code=RowTp+RowNr;
-							v.FlexPlus.Add(bt);
+							CurBreak.FlexPlus.Add(bt);
 							FlexPlus=FlexPlus-INR_min;
 						}	
 						else if (RowStart<freestart && RowStop>freestart && RowStop<=freestop)
@@ -490,7 +490,7 @@ namespace Fcalc
 							bt.Code=RowTp+RowNr;
 							bt.start=RowStop-INR_min;
 							bt.stop=RowStop	;
-							v.FlexPlus.Add(bt);
+							CurBreak.FlexPlus.Add(bt);
 							FlexPlus=FlexPlus-INR_min;
 						}
 						else if (RowStart>=freestart && RowStart<freestop && RowStop>freestop)
@@ -511,7 +511,7 @@ namespace Fcalc
 							bt.stop=freestop	;
 							bt.Abs=RowAbs;
 							bt.Code=RowTp+RowNr;
-							v.FlexPlus.Add(bt);
+							CurBreak.FlexPlus.Add(bt);
 							FlexPlus=FlexPlus-INR_min;
 						}
 						else if (RowStart>=freestart && RowStop<=freestop)
@@ -525,7 +525,7 @@ namespace Fcalc
 							bt.stop=RowStop	;
 							bt.Abs=RowAbs;
 							bt.Code=RowTp+RowNr;
-							v.FlexPlus.Add(bt);
+							CurBreak.FlexPlus.Add(bt);
 							FlexPlus=FlexPlus-INR_min;
 						}
 					}
@@ -535,11 +535,11 @@ namespace Fcalc
 						if (a_row["FROM"].ToString()==a_row["TO"].ToString())
 							Deductions.Rows.RemoveAt(a);
 					}
-					for (int a=v.FlexPlus.Count-1;a>=0;a--)
+					for (int a=CurBreak.FlexPlus.Count-1;a>=0;a--)
 					{
-						Times NewTm=(Times)v.FlexPlus[a];
+						Times NewTm=(Times)CurBreak.FlexPlus[a];
 						if (NewTm.start==NewTm.stop)
-							v.FlexPlus.RemoveAt(a);
+							CurBreak.FlexPlus.RemoveAt(a);
 						else l = l+NewTm.stop-NewTm.start;
 					}
 				}
@@ -577,7 +577,7 @@ namespace Fcalc
 							bt.Code=RowTp+RowNr;
 							bt.start=nstop;
 							bt.stop=freestop	;
-							v.Programdeductedbreak.Add(bt);
+							CurBreak.Programdeductedbreak.Add(bt);
 							ib_minflex=ib_minflex-INR_min;
 						}	
 						else if (RowStart<freestart && RowStop>freestart && RowStop<=freestop)
@@ -591,7 +591,7 @@ namespace Fcalc
 							bt.Code=RowTp+RowNr;
 							bt.start=RowStop-INR_min;
 							bt.stop=RowStop	;
-							v.Programdeductedbreak.Add(bt);
+							CurBreak.Programdeductedbreak.Add(bt);
 							ib_minflex=ib_minflex-INR_min;
 						}
 						else if (RowStart>=freestart && RowStart<freestop && RowStop>freestop)
@@ -612,7 +612,7 @@ namespace Fcalc
 							bt.Code=RowTp+RowNr;
 							bt.start=freestop-INR_min;
 							bt.stop=freestop	;
-							v.Programdeductedbreak.Add(bt);
+							CurBreak.Programdeductedbreak.Add(bt);
 							ib_minflex=ib_minflex-INR_min;
 						}
 						else if (RowStart>=freestart && RowStop<=freestop)
@@ -626,7 +626,7 @@ namespace Fcalc
 							bt.Code=RowTp+RowNr;
 							bt.start=RowStop-INR_min;
 							bt.stop=RowStop	;
-							v.Programdeductedbreak.Add(bt);
+							CurBreak.Programdeductedbreak.Add(bt);
 							ib_minflex=ib_minflex-INR_min;
 						}
 					}
@@ -660,7 +660,7 @@ namespace Fcalc
 							bt.Code=RowTp+RowNr;
 							bt.start=nstop;
 							bt.stop=freestop	;
-							v.Programdeductedbreak.Add(bt);
+							CurBreak.Programdeductedbreak.Add(bt);
 							ib_minflex=ib_minflex-INR_min;
 						}	
 						else if (RowStart<freestart && RowStop>freestart && RowStop<=freestop)
@@ -674,7 +674,7 @@ namespace Fcalc
 							bt.Code=RowTp+RowNr;
 							bt.start=RowStop-INR_min;
 							bt.stop=RowStop	;
-							v.Programdeductedbreak.Add(bt);
+							CurBreak.Programdeductedbreak.Add(bt);
 							ib_minflex=ib_minflex-INR_min;
 						}
 						else if (RowStart>=freestart && RowStart<freestop && RowStop>freestop)
@@ -695,7 +695,7 @@ namespace Fcalc
 							bt.Code=RowTp+RowNr;
 							bt.start=freestop-INR_min;
 							bt.stop=freestop	;
-							v.Programdeductedbreak.Add(bt);
+							CurBreak.Programdeductedbreak.Add(bt);
 							ib_minflex=ib_minflex-INR_min;
 						}
 						else if (RowStart>=freestart && RowStop<=freestop)
@@ -709,7 +709,7 @@ namespace Fcalc
 							bt.Code=RowTp+RowNr;
 							bt.start=RowStop-INR_min;
 							bt.stop=RowStop	;
-							v.Programdeductedbreak.Add(bt);
+							CurBreak.Programdeductedbreak.Add(bt);
 							ib_minflex=ib_minflex-INR_min;
 						}
 					}
@@ -744,7 +744,7 @@ namespace Fcalc
 							bt.Code=RowTp+RowNr;
 							bt.start=nstop;
 							bt.stop=freestop	;
-							v.Programdeductedbreak.Add(bt);
+							CurBreak.Programdeductedbreak.Add(bt);
 							ib_minflex=ib_minflex-INR_min;
 						}	
 						else if (RowStart<freestart && RowStop>freestart && RowStop<=freestop)
@@ -758,7 +758,7 @@ namespace Fcalc
 							bt.Code=RowTp+RowNr;
 							bt.start=RowStop-INR_min;
 							bt.stop=RowStop	;
-							v.Programdeductedbreak.Add(bt);
+							CurBreak.Programdeductedbreak.Add(bt);
 							ib_minflex=ib_minflex-INR_min;
 						}
 						else if (RowStart>=freestart && RowStart<freestop && RowStop>freestop)
@@ -779,7 +779,7 @@ namespace Fcalc
 							bt.Code=RowTp+RowNr;
 							bt.start=freestop-INR_min;
 							bt.stop=freestop	;
-							v.Programdeductedbreak.Add(bt);
+							CurBreak.Programdeductedbreak.Add(bt);
 							ib_minflex=ib_minflex-INR_min;
 						}
 						else if (RowStart>=freestart && RowStop<=freestop)
@@ -793,7 +793,7 @@ namespace Fcalc
 							bt.Code=RowTp+RowNr;
 							bt.start=RowStop-INR_min;
 							bt.stop=RowStop	;
-							v.Programdeductedbreak.Add(bt);
+							CurBreak.Programdeductedbreak.Add(bt);
 							ib_minflex=ib_minflex-INR_min;
 						}
 					}
@@ -807,7 +807,7 @@ namespace Fcalc
 					Deductionssorted.Columns.Add("ABS",typeof(bool));
 					Deductionssorted.Columns.Add("NR",typeof(int));
 					Deductionssorted.Columns.Add("ONR",typeof(int));
-					foreach(Times tms in v.Punchedbreak)
+					foreach(Times tms in CurBreak.Punchedbreak)
 					{
 						DataRow rw = Deductionssorted.NewRow();
 						rw["From"]=tms.start;
@@ -820,7 +820,7 @@ namespace Fcalc
 							Deductionssorted.Rows.Add(rw);
 
 					}
-					foreach(Times tms in v.Programdeductedbreak)
+					foreach(Times tms in CurBreak.Programdeductedbreak)
 					{
 						DataRow rw = Deductionssorted.NewRow();
 						rw["From"]=tms.start;
@@ -881,8 +881,8 @@ namespace Fcalc
 						}
 						
 					}
-					v.Programdeductedbreak = new ArrayList();
-					v.Punchedbreak= new ArrayList();
+					CurBreak.Programdeductedbreak = new ArrayList();
+					CurBreak.Punchedbreak= new ArrayList();
 					DataRow[] DeductionsN = Deductionssorted.Select("","ONR ASC, From Asc");
 					foreach (DataRow rw in DeductionsN)
 					{
@@ -894,9 +894,9 @@ namespace Fcalc
 						nw.Code=nw.Code+rw["NR"].ToString();
 						if (nw.stop>nw.start)
 							if (nw.Code.StartsWith("P"))
-							v.Punchedbreak.Add(nw);
+							CurBreak.Punchedbreak.Add(nw);
 						else
-							v.Programdeductedbreak.Add(nw);
+							CurBreak.Programdeductedbreak.Add(nw);
 					}
 				}
 
@@ -908,7 +908,7 @@ namespace Fcalc
 					Deductionssorted.Columns.Add("Type",typeof(string));
 					Deductionssorted.Columns.Add("ABS",typeof(bool));
 					Deductionssorted.Columns.Add("NR",typeof(int));
-					foreach(Times tms in v.Punchedbreak)
+					foreach(Times tms in CurBreak.Punchedbreak)
 					{
 						DataRow rw =  Deductionssorted.NewRow();
 						rw["From"]=tms.start;
@@ -937,7 +937,7 @@ namespace Fcalc
 							w.Code="S"+"12";
 							w.start=RowStart;
 							w.stop=RowStop;
-							v.FlexMinus.Add(w);
+							CurBreak.FlexMinus.Add(w);
 							l=l+RowStop-RowStart;
 							FlexMinus=FlexMinus-(RowStop-RowStart);
 						}
@@ -948,7 +948,7 @@ namespace Fcalc
 							w.Code="S"+"12";
 							w.start=RowStop-FlexMinus;
 							w.stop=RowStop;
-							v.FlexMinus.Add(w);
+							CurBreak.FlexMinus.Add(w);
 							l=l+FlexMinus;
 							FlexMinus=0;
 						}
@@ -968,7 +968,7 @@ namespace Fcalc
 						TimeBand.Add(nw);
 				}
 				TimeBand = SortTimesInStartOrder(TimeBand);
-				Sch[brknr+2]=v;
+				Sch[brknr+2]=CurBreak;
 				Sch[0]=Tdef;
 				return TimeBand;
 				}
