@@ -60,13 +60,12 @@ namespace Fcalc
                 Abs.toDayAbs = Abs.yesterdayAbs;
                 Abs.Active = true;
                 Daydef D = (Daydef)Schedule[0];
-                int Total = D.Total;
                 Times time = new Times();
                 time.Abs = true;
                 time.Code = "T" + Abs.yesterdayAbs;
                 ArrivalWindow Arr = (ArrivalWindow)Schedule[1];
                 time.start = Arr.In;
-                time.stop = time.start + Total;
+                time.stop = time.start + D.Total;
                 for (int i = 0; i < 3; i++)
                 {
                     Break B = (Break)Schedule[i + 3];
@@ -443,7 +442,6 @@ namespace Fcalc
                 if (t.Code.StartsWith("S")) { s.S01.Add(t); }
                 else s.S02.Add(t);
             }
-            aw = (ArrivalWindow)Schedule[1];
             foreach (Times t in s.S01)
             {
                 if (t.start < aw.In & t.stop > aw.In)
@@ -476,7 +474,6 @@ namespace Fcalc
                     }
                 }
             }
-            ew = (ExitWindow)Schedule[2];
             foreach (Times t in s.S01)
             {
                 if (t.start < ew.Out & t.stop > ew.Out)
@@ -509,8 +506,6 @@ namespace Fcalc
                     }
                 }
             }
-            aw = (ArrivalWindow)Schedule[1];
-            ew = (ExitWindow)Schedule[2];
             foreach (Times p in s1)
             {
                 if (p.stop > aw.In & p.stop <= ew.Out & p.start < aw.In)
@@ -572,7 +567,6 @@ namespace Fcalc
                 }
             }
 
-            aw = (ArrivalWindow)Schedule[1];
             s.S18 = aw.In;
             if (aw.Earlyin_Active)
             {
@@ -583,7 +577,6 @@ namespace Fcalc
             {
                 s.S19 = aw.Latein;
             }
-            ew = (ExitWindow)Schedule[2];
             s.S20 = ew.Out;
             if (ew.Earlyout_Active)
             {
@@ -594,9 +587,7 @@ namespace Fcalc
             {
                 s.S21 = ew.Lateout;
             }
-            aw = (ArrivalWindow)Schedule[1];
             s.S26 = aw.In;
-            ew = (ExitWindow)Schedule[2];
             s.S27 = ew.Out;
 
             Times c = new Times();

@@ -4,9 +4,6 @@ using System.Data;
 
 namespace Fcalc
 {
-    /// <summary>
-    /// Summary description for Algoritm.
-    /// </summary>
     internal partial class Algoritm
     {
         #region " Deduct Break "

@@ -6,7 +6,7 @@ namespace Fcalc
 {
 	internal partial class Algoritm
 	{
-		private ArrayList DeductBreak2(System.Collections.ArrayList TimeBand,System.Collections.ArrayList Sch,int brknr)
+		private ArrayList DeductBreak2(ArrayList TimeBand,ArrayList Sch,int brknr)
 				{
 				Break CurBreak = (Break)Sch[brknr+2];
 				CurBreak.Breakdeducted = new ArrayList();
@@ -433,7 +433,7 @@ namespace Fcalc
 				}
 				for (int a=Deductions.Rows.Count-1;a>=0;a--)
 				{
-					System.Data.DataRow a_row = Deductions.Rows[a];
+					DataRow a_row = Deductions.Rows[a];
 					if (a_row["FROM"].ToString()==a_row["TO"].ToString())
 						Deductions.Rows.RemoveAt(a);
 				}
@@ -531,7 +531,7 @@ namespace Fcalc
 					}
 					for (int a=Deductions.Rows.Count-1;a>=0;a--)
 					{
-						System.Data.DataRow a_row = Deductions.Rows[a];
+						DataRow a_row = Deductions.Rows[a];
 						if (a_row["FROM"].ToString()==a_row["TO"].ToString())
 							Deductions.Rows.RemoveAt(a);
 					}

@@ -4,7 +4,7 @@ using System.Data;
 
 namespace Fcalc {
     partial class Algoritm {
-        public SystemTimes HandleInstruction(SystemTimes T, System.Data.DataRow Instr, System.Data.DataRow Cond1, System.Data.DataRow Cond2, DataTable Ack, DataTable Tcls) {
+        public SystemTimes HandleInstruction(SystemTimes T, DataRow Instr, DataRow Cond1, DataRow Cond2, DataTable Ack, DataTable Tcls) {
             Condition = "";
             Instruction = "";
             Boolean C1 = false;
@@ -922,9 +922,9 @@ namespace Fcalc {
                     T.ACKTCLS = new ArrayList();
                     foreach (Times t in T.S02) {
                         Ack a = new Ack();
-                        float cnt = (float)(t.stop - t.start);
-                        String zz = t.Code.Substring(1);
-                        DataRow[] Rows1 = Ack.Select("TCLS_ID = " + zz);
+                        float cnt = t.stop - t.start;
+                        String Tclsnr = t.Code.Substring(1);
+                        DataRow[] Rows1 = Ack.Select("TCLS_ID = " + Tclsnr);
                         foreach (DataRow row in Rows1)
                         {
                             float Res1 = 1;
@@ -1139,8 +1139,8 @@ namespace Fcalc {
                     T.S15 = 0;
                     foreach (Times t in T.S02)
                     {
-                        String zz = t.Code.Substring(1);
-                        DataRow[] Rows2 = Tcls.Select("ID = " + zz);
+                        String Tclsnr = t.Code.Substring(1);
+                        DataRow[] Rows2 = Tcls.Select("ID = " + Tclsnr);
                         if (Rows2.Length > 0) {
                             if (Rows2[0]["PARTOFWORKEDTIME"].ToString() == "1")
                             {
@@ -1155,9 +1155,9 @@ namespace Fcalc {
                     foreach (Times t in T.S02)
                     {
                         Ack a= new Ack();
-                        float cnt = (float)(t.stop - t.start);
-                        String zz = t.Code.Substring(1);
-                        DataRow[] Rows1 = Ack.Select("TCLS_ID = " + zz);
+                        float cnt = t.stop - t.start;
+                        String Tclsnr = t.Code.Substring(1);
+                        DataRow[] Rows1 = Ack.Select("TCLS_ID = " + Tclsnr);
                         foreach (DataRow row in Rows1)
                         {
                             float Res1 = 1;

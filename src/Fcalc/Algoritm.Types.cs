@@ -360,19 +360,12 @@ namespace Fcalc{
         }
 
         bool Is_TCLS_Absence(string Tclsnr, ref DataTable TCLS) {
-            bool back = false;
-
-            DataRow[] foundrows;
-            foundrows = TCLS.Select("ID = " + Tclsnr);
+            DataRow[] foundrows = TCLS.Select("ID = " + Tclsnr);
 
             foreach (DataRow row in foundrows) {
-                string value = row["ABSENCE"].ToString();
-                if (value == "1") {
-                    return true;
-                }
-                return false;
+                return row["ABSENCE"].ToString() == "1";
             }
-            return back;
+            return false;
         }
 
         void Update_S23(ref SystemTimes ST, ref DataTable TCLS) {
@@ -412,14 +405,9 @@ namespace Fcalc{
                     for (int i = s + 1; i < ALL.Count; i++) {
                         Times y = (Times) ALL[i];
                         if (x.start > y.start) {
-                            Times tempx = x;
-                            Times tempy = y;
-
-                            x = tempy;
-                            y = tempx;
-
-                            ALL[s] = x;
-                            ALL[i] = y;
+                            ALL[s] = y;
+                            ALL[i] = x;
+                            x = y;
                         }
                     }
                 }
