@@ -128,7 +128,7 @@ namespace Fcalc {
             string Date = parent.DateToString(Day);
             int exc = 0;
 
-            // 1: The punches in time order, in minutes after midnight
+            // The punches in time order, in minutes after midnight
             ArrayList Punches = new ArrayList();
             ArrayList Nr = new ArrayList();
             foreach (DataRow r in Get(parent.SQL_strings.St1_GetPunches, Empnr, Date).Rows) {
@@ -148,7 +148,7 @@ namespace Fcalc {
                 exc |= Algoritm.MissedPunch;
             }
 
-            // 2: The schedule: [0] Daydef, [1] ArrivalWindow, [2] ExitWindow, [3] to [5] Break, [6] OtherPunches
+            // The schedule: [0] Daydef, [1] ArrivalWindow, [2] ExitWindow, [3] to [5] Break, [6] OtherPunches
             DataTable sch = Get(parent.SQL_strings.St1_GetSchedule, Empnr, Date);
             DataTable pass = new DataTable();
             string Shift = "0";
@@ -170,7 +170,7 @@ namespace Fcalc {
             Schedule.Add(Fill(new Algoritm.OtherPunches(), oth, ""));
             Algoritm.Daydef D = (Algoritm.Daydef)Schedule[0];
 
-            // 3 and 4: The day, then the day type's instructions
+            // The day, then the day type's instructions
             Algoritm.SystemTimes T = algoritm.CountDay(Punches, Schedule, TCLS, ACK, ref Abs);
             if (Punches.Count == 0 && !Abs.Active) exc |= Algoritm.Absence;
             if (Punches.Count > 0) {
@@ -207,7 +207,7 @@ namespace Fcalc {
                 }
             }
 
-            // 5: Saving
+            // Saving
             Execute(parent.SQL_strings.St1_DeleteDailyCalc, Empnr, Date);
             string[] rest = { "0", Shift, D.pass.ToString(), Agrno, Contract, D.shiftnr.ToString() };
             foreach (Algoritm.Ack a in T.ACK) {

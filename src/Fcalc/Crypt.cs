@@ -83,8 +83,7 @@ namespace Fcalc {
                     }
                 }
                 for (int i=0; i<array.Length-1;i+=2) {
-                    string st2 = array[i];
-                    switch (st2) {
+                    switch (array[i]) {
                         case "SQLServer" :
                             Hostname = array[i+1];
                             st |= 0x0001;
@@ -120,10 +119,7 @@ namespace Fcalc {
                     }
 				}
 			}
-            if (st != 0xFF) {
-                return false;
-            }
-            return true;
+            return st == 0xFF;
         }
 
         public static string DecryptTextFromFile(string FileName, byte[]Key, byte[]IV) {

@@ -348,8 +348,8 @@ namespace Fcalc {
             StripConn.Visible = true;
             StripId.Visible = true;
 
-            bool b2 = SetInfo(0);
-            if (b2 == false) {
+            bool DB_OK = SetInfo(0);
+            if (DB_OK == false) {
                 string SQL = SQL_strings.IdTest;
                 SQL = SQL.Replace("%1", txtId.Text);
                 DataTable dt = sql.get_data_singel_command(SQL);
@@ -364,7 +364,7 @@ namespace Fcalc {
             }
 
             sql.close_connection();
-            return b2;
+            return DB_OK;
         }
 
         private void timer1_Tick(object sender, EventArgs e) {

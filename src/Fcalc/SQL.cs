@@ -396,7 +396,7 @@ namespace Fcalc
                 Database_OK = false;
                 message = ex.Message;
                 parent.debug.Add_text("ERROR: SQL: " + da.SelectCommand.CommandText + ex.Message);
-                return new DataTable(); ;
+                return new DataTable();
             }
         }
     }

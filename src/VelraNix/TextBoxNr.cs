@@ -74,21 +74,13 @@ namespace VelraNix {
                         return;
                     }
                 }
-                string tmp = textBox1.Text;
-                string New_st = "";
-                New_st = tmp.Substring(0, startPos);
-                New_st = New_st + e.KeyChar;
-                New_st = New_st + tmp.Substring(startPos + textBox1.SelectionLength);
+                string New_st = textBox1.Text.Substring(0, startPos) + e.KeyChar + textBox1.Text.Substring(startPos + textBox1.SelectionLength);
                 if (!Check_Min_Max_OK(New_st, true)) {
                     e.Handled = true;
                     return;
                 }
             } else if (e.KeyChar == '-' && startPos == 0 && negative) {
-                string tmp = textBox1.Text;
-                string New_st = "";
-                New_st = tmp.Substring(0, startPos);
-                New_st = New_st + e.KeyChar;
-                New_st = New_st + tmp.Substring(startPos + textBox1.SelectionLength);
+                string New_st = textBox1.Text.Substring(0, startPos) + e.KeyChar + textBox1.Text.Substring(startPos + textBox1.SelectionLength);
                 if (!Check_Min_Max_OK(New_st, true)) {
                     e.Handled = true;
                     return;
