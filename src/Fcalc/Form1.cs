@@ -14,8 +14,8 @@ namespace Fcalc {
         public string Id = "1";
         public string load = "50";
         public DEBUG.Debug_to_file debug = null;
-        private DateTime Time1 = Convert.ToDateTime("2009-01-01");
-        private DateTime Time2 = Convert.ToDateTime("2009-01-01");
+        private DateTime LastUpdateCheck = Convert.ToDateTime("2009-01-01");
+        private DateTime LastInfo = Convert.ToDateTime("2009-01-01");
         private Calculate calc = null;
         private string msg_DB_OK = "Database Connection OK";
         private string msg_DB_Not_OK = "No Database Connection";
@@ -368,11 +368,11 @@ namespace Fcalc {
         }
 
         private void timer1_Tick(object sender, EventArgs e) {
-            DateTime dd = DateTime.Now;
+            DateTime now = DateTime.Now;
             try {
                 timer1.Stop();
-                if ((dd - Time1).TotalMinutes >= 1) {
-                    Time1 = dd;
+                if ((now - LastUpdateCheck).TotalMinutes >= 1) {
+                    LastUpdateCheck = now;
 
                     if (UpdateSW() == true) {
                         Application.Exit();
@@ -381,35 +381,35 @@ namespace Fcalc {
                 }
 
 
-                if ((dd - Time2).TotalSeconds >= 2) {
-                    Time2 = dd;
+                if ((now - LastInfo).TotalSeconds >= 2) {
+                    LastInfo = now;
 
                     string SQL = SQL_strings.GetInfo;
 
                     DataTable dt = sql.get_data_singel_command(SQL);
 
-                    bool sl = sleeping;
-                    int ti = 1;
+                    bool sleep = sleeping;
+                    int interval = 1;
                     if (dt.Rows.Count > 0) {
                         if (dt.Rows[0]["STATE"].ToString() == "1") {
-                            sl = true;
+                            sleep = true;
                         } else {
-                            sl = false;
+                            sleep = false;
                         }
-                        ti = Convert.ToInt32(dt.Rows[0]["TIMEINTERVALL"].ToString());
+                        interval = Convert.ToInt32(dt.Rows[0]["TIMEINTERVALL"].ToString());
                     } else {
-                        sl = false;
+                        sleep = false;
                     }
 
 
-                    if (ti == 0) ti = 1;
+                    if (interval == 0) interval = 1;
                     if (sleeping == false) {
-                        if (sl == true) {
-                            debug.Add_text("INFO: Sleep for time: " + ti);
+                        if (sleep == true) {
+                            debug.Add_text("INFO: Sleep for time: " + interval);
                             sleeping = true;
                         }
                     }
-                    if (sleeping == true && sl == false) {
+                    if (sleeping == true && sleep == false) {
                         debug.Add_text("INFO: Wakeup from Sleep");
                         sleeping = false;
                     }
@@ -418,7 +418,7 @@ namespace Fcalc {
                     if (sleeping == true) {
                         SetInfo(1);
 
-                        timer1.Interval = ti * 1000;
+                        timer1.Interval = interval * 1000;
                         timer1.Start();
 
                         if (Visible) Visible = false;
